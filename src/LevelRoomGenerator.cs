@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Sirenix.OdinInspector;
+using CielaSpike;
 
 using Debug = UnityEngine.Debug;
 

@@ -153,7 +153,7 @@ public class Module_PlayerProgression : AppModule, IPlayerInventory, IPlayerWeap
 
     public void RemoveGold(int _amount)
     {
-        data.gold += _amount;
+        data.gold -= _amount;
 
         UpdateGoldTextListeners();
 
@@ -162,7 +162,7 @@ public class Module_PlayerProgression : AppModule, IPlayerInventory, IPlayerWeap
 
     public void RemoveExp(int _amount)
     {
-        data.exp += _amount;
+        data.exp -= _amount;
 
         UpdateExpTextListeners();
 
@@ -283,7 +283,7 @@ public class Module_PlayerProgression : AppModule, IPlayerInventory, IPlayerWeap
 
     public bool IsSkinUnlocked(int _index)
 	{
-        return true;
+        return data.unlockedSkinIndexes.Contains(_index);
     }
 
     public int GetSkin()

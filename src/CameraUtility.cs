@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// Camera helpers for input handling.
+/// </summary>
+public static class CameraUtility
+{
+    /// <summary>
+    /// Turns stick axes (x right, z up) into a world direction on the ground plane relative to the
+    /// main camera's facing; without a camera the axes are returned unchanged.
+    /// </summary>
+    public static Vector3 AxisToRelative(Vector3 _axis)
+    {
+        Camera camera = Camera.main;
+        if (camera == null)
+        {
+            return _axis;
+        }
+
+        Vector3 forward = camera.transform.forward;
+        forward.y = 0f;
+        Vector3 right = camera.transform.right;
+        right.y = 0f;
+
+        // Looking straight down leaves no forward on the ground plane; up then stands in for it.
+        if (forward.sqrMagnitude < 0.0001f)
+        {
+            forward = camera.transform.up;
+            forward.y = 0f;
+        }
+
+        forward.Normalize();
+        right.Normalize();
+
+        return right * _axis.x + forward * _axis.z;
+    }
+}
