@@ -17,15 +17,18 @@ public static class CameraUtility
             return _axis;
         }
 
-        Vector3 forward = camera.transform.forward;
+        // A Cinemachine brain places the camera in world space, so its pose counts, not a parent's turn.
+        Cinemachine.CinemachineBrain brain = camera.GetComponent<Cinemachine.CinemachineBrain>();
+        Quaternion rotation = brain != null ? brain.CurrentCameraState.FinalOrientation : camera.transform.rotation;
+        Vector3 forward = rotation * Vector3.forward;
         forward.y = 0f;
-        Vector3 right = camera.transform.right;
+        Vector3 right = rotation * Vector3.right;
         right.y = 0f;
 
         // Looking straight down leaves no forward on the ground plane; up then stands in for it.
         if (forward.sqrMagnitude < 0.0001f)
         {
-            forward = camera.transform.up;
+            forward = rotation * Vector3.up;
             forward.y = 0f;
         }
 

@@ -40,6 +40,7 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
     public SceneField[] reward;
 
     IntVector2 startLocation;
+    int totalRoomCount;
 
     [SerializeField]
     float spawnDistance;
@@ -78,7 +79,7 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
         yield return Ninja.JumpToUnity;
 
         int totalLoadedRooms = 0;
-        int totalRoomCount = 0;
+        totalRoomCount = 0;
 
         Slider getSlider = gameObject.GetComponentInChildren<Slider>(true);
         getSlider.value = 0;
@@ -334,6 +335,7 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
         if (string.IsNullOrEmpty(_currentScene))
         {
             Debug.LogFormat("Could not find map with specification Type: {0}, DoorCount: {1}", _type, _doorCount);
+            totalRoomCount--;
         }
         else
         {

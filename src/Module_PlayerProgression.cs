@@ -179,7 +179,7 @@ public class Module_PlayerProgression : AppModule, IPlayerInventory, IPlayerWeap
             }
             else
             {
-                goldListenerTexts.RemoveAt(i);
+                goldListenerTexts.RemoveAt(i--);
             }
         }
     }
@@ -194,7 +194,7 @@ public class Module_PlayerProgression : AppModule, IPlayerInventory, IPlayerWeap
             }
             else
             {
-                expListenerTexts.RemoveAt(i);
+                expListenerTexts.RemoveAt(i--);
             }
         }
     }

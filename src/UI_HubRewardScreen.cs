@@ -32,8 +32,8 @@ public class UI_HubRewardScreen : AppBase
 
         progressionModule = GetModule<Module_PlayerProgression>();
 
-        goldText.SetText(string.Format("+{0}", progressionModule.RunGold));
-        expText.SetText(string.Format("+{0}", progressionModule.RunExp));
+        goldText.SetText(string.Format("+{0}", GetModule<Module_Dungeon>().GetDungeonHistoryInfo().goldRetrieved));
+        expText.SetText(string.Format("+{0}", GetModule<Module_Dungeon>().GetDungeonHistoryInfo().expRetrieved));
 
         goldCanvasGroup.alpha = 0f;
         expCanvasGroup.alpha = 0f;
@@ -48,7 +48,7 @@ public class UI_HubRewardScreen : AppBase
 
     private IEnumerator DisplayScreen()
     {
-        bool toggle = progressionModule.RunGold == 0 ? false : true;
+        bool toggle = GetModule<Module_Dungeon>().GetDungeonHistoryInfo().goldRetrieved == 0 ? false : true;
         rewardScreen.gameObject.SetActive(toggle);
 
         if (!toggle)

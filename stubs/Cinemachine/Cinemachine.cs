@@ -19,6 +19,19 @@ namespace Cinemachine
     public class CinemachineBrain : MonoBehaviour
     {
         public CinemachineBlendDefinition m_DefaultBlend = new CinemachineBlendDefinition(CinemachineBlendDefinition.Style.EaseInOut, 2f);
+
+        // The brain places its camera in world space (as its world-space virtual cameras would), so
+        // the camera keeps the world rotation it starts with even when a parent turns.
+        Quaternion worldRotation;
+        void Awake() => worldRotation = transform.rotation;
+        void LateUpdate() => transform.rotation = worldRotation;
+        public CameraState CurrentCameraState => new CameraState { FinalOrientation = worldRotation };
+    }
+
+    /// <summary>The pose the brain gives its camera.</summary>
+    public struct CameraState
+    {
+        public Quaternion FinalOrientation;
     }
 
     [Serializable]

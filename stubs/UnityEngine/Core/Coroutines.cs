@@ -110,6 +110,13 @@ namespace UnityEngine
 
         static void Advance(Coroutine c)
         {
+            Run(c);
+            // As in the engine, routines resume in the order they last yielded.
+            if (!c.m_Done && s_All.Remove(c)) s_All.Add(c);
+        }
+
+        static void Run(Coroutine c)
+        {
             c.m_Wait = Coroutine.Wait.None; c.m_On = null;
             c.m_Frame = Time.frameCount + 1;
             while (!c.m_Done)

@@ -23,7 +23,7 @@ namespace UnityEngine
         internal static Component NewComponent(Type type, GameObject owner)
         {
             var prev = s_Owner; s_Owner = owner;
-            try { var c = (Component)Activator.CreateInstance(type, true); c.m_GameObject = owner; return c; }
+            try { var c = (Component)Activator.CreateInstance(type, true); c.m_GameObject = owner; Serial.FillNulls(c, 0); return c; }
             catch (TargetInvocationException e) when (e.InnerException != null) { throw e.InnerException; }
             finally { s_Owner = prev; }
         }

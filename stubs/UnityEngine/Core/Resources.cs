@@ -135,7 +135,7 @@ namespace UnityEngine
                             if (rt != null && !rt.IsAbstract && go.GetComponent(rt) == null) Engine.AddComponent(go, rt, false);
             }
             if (el.TryGetProperty("children", out var children))
-                foreach (var ch in children.EnumerateArray()) BuildNode(ch, tr, todo);
+                foreach (var ch in children.EnumerateArray()) BuildNode(ch, go.m_Transform, todo);
             return go;
         }
 

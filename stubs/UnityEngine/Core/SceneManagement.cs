@@ -36,7 +36,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        sealed class Request { public string name; public int index; public LoadSceneMode mode; public AsyncOperation op; public int frame; }
+        sealed class Request { public string name; public int index; public LoadSceneMode mode; public AsyncOperation op; public int frame; public SceneData data; }
         static readonly List<SceneData> s_Loaded = new List<SceneData>();
         static SceneData s_Active, s_Kept;
         static readonly List<Request> s_Queue = new List<Request>();
@@ -47,7 +47,7 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        /// <summary>Loaded scenes in load order (the DontDestroyOnLoad scene is not counted).</summary>
+        /// <summary>Loaded scenes in load order, additive ones still loading included (the DontDestroyOnLoad scene is not counted).</summary>
         public static int sceneCount => s_Loaded.Count;
         public static Scene GetSceneAt(int index)
         {
@@ -78,6 +78,8 @@ namespace UnityEngine.SceneManagement
             var r = new Request { name = name, index = index, mode = mode, op = new AsyncOperation(), frame = Time.frameCount };
             s_Queue.Add(r);
             if (!s_Builders.ContainsKey(name) && full != null && s_Builders.ContainsKey(full)) r.name = full;
+            // As in the engine, an additive scene takes its place in the scene list (not loaded yet) at once.
+            if (mode == LoadSceneMode.Additive) s_Loaded.Add(r.data = new SceneData { m_Name = Short(r.name), m_BuildIndex = index, m_Loaded = false });
             return r.op;
         }
         static string Short(string n)
@@ -136,8 +138,9 @@ namespace UnityEngine.SceneManagement
                     s.m_Loaded = false; s_Loaded.Remove(s);
                     Raise(sceneUnloaded, h => h(new Scene(s)));
                 }
-            var d = new SceneData { m_Name = Short(r.name), m_BuildIndex = r.index };
-            s_Loaded.Add(d);
+            var d = r.data ?? new SceneData { m_Name = Short(r.name), m_BuildIndex = r.index };
+            if (!s_Loaded.Contains(d)) s_Loaded.Add(d);
+            d.m_Loaded = true;
             if (r.mode == LoadSceneMode.Single) s_Active = d;
             var prev = Engine.s_BuildingScene;
             Engine.s_BuildingScene = d;

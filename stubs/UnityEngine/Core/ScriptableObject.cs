@@ -16,6 +16,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.m_Name = "";
+            Serial.FillNulls(so, 0);
             return so;
         }
         internal static void Wake(ScriptableObject so) { Messages.Send(so, "Awake"); Messages.Send(so, "OnEnable"); }

@@ -51,6 +51,20 @@ namespace UnityEngine
             return t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false);
         }
 
+        /// <summary>As the engine's serializer does for a new object: null serialized strings, arrays, lists and serializable classes become empty ones.</summary>
+        internal static void FillNulls(object target, int depth)
+        {
+            if (depth > 7) return;
+            foreach (var f in Fields(target.GetType()))
+            {
+                var t = f.FieldType;
+                if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t)) continue;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (IsList(t) || !t.IsValueType) { var v = New(t); if (!IsList(t)) FillNulls(v, depth + 1); f.SetValue(target, v); }
+            }
+        }
+
         internal static object New(Type t)
         {
             if (t.IsValueType) return Activator.CreateInstance(t);

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.UI Graphic, Image, RawImage, Text and GridLayoutGroup (UI package): nothing is drawn or laid out; settings are kept.
 namespace UnityEngine.UI
 {
-    // Base of the drawn UI pieces (TextMeshProUGUI may derive from it too).
+    // Base of the drawn UI pieces (TextMeshProUGUI may derive from it too); like the engine's, it brings a RectTransform.
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : Behaviour
     {
         [SerializeField] private Color m_Color = Color.white;

@@ -1,0 +1,169 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Events;
+using Xunit;
+
+/// <summary>
+/// J11: enemies activated by an EnemySpawner hunt and hurt the player, and their deaths count.
+/// </summary>
+public class EnemyTests : GameTest
+{
+    static void Set(object _target, string _field, object _value) => DungeonScenes.Set(_target, _field, _value);
+
+    static GameObject Child(GameObject _parent, string _name, bool _active = true)
+    {
+        var _child = new GameObject(_name);
+        _child.SetActive(_active);
+        _child.transform.SetParent(_parent.transform, false);
+        return _child;
+    }
+
+    // An enemy template as its prefab holds it: inactive, Stats, agent, capsule, model with
+    // animator and blob shadow.
+    static T Enemy<T>(float _hp, float _speed) where T : EnemyBase
+    {
+        var _root = new GameObject(typeof(T).Name) { tag = "Enemy", layer = LayerMask.NameToLayer("Enemy") };
+        _root.SetActive(false);
+        Set(_root.AddComponent<Stats>(), "maxHP", _hp);
+        var _capsule = _root.AddComponent<CapsuleCollider>();
+        _capsule.radius = 0.4f;
+        _capsule.center = new Vector3(0, 0.5f, 0);
+        _root.AddComponent<Rigidbody>().isKinematic = true;
+        _root.AddComponent<NavMeshAgent>().speed = _speed;
+        var _model = Child(_root, "Model");
+        _model.AddComponent<Animator>();
+        Child(_model, "Shadow").AddComponent<SpriteRenderer>();
+        return _root.AddComponent<T>();
+    }
+
+    // The player at the origin and a spawner at the point.
+    static (Player, EnemySpawner) Arena(Vector3 _spawnAt)
+    {
+        Random.InitState(7);
+        Player _player = Object.Instantiate(AppBase.Assets.prefabPlayer);
+        return (_player, Object.Instantiate(AppBase.Assets.prefabEnemySpawner, _spawnAt, Quaternion.identity));
+    }
+
+    // The player's hit: a fresh damage volume on the enemies around the point.
+    static void Hit(Vector3 _at, float _damage, Player _player)
+    {
+        DamageVolume _volume = Object.Instantiate(AppBase.Assets.prefabDamageVolume);
+        _volume.transform.position = _at;
+        _volume.Configure(_damage, 0f, 0.05f, 0.5f, "Enemy", _player.gameObject);
+        EngineHost.StepSeconds(0.1f);
+    }
+
+    [Fact]
+    public void SkullyChargesThroughThePlayerAndItsDeathReachesItsSpawner()
+    {
+        var (_player, _spawner) = Arena(new Vector3(4, 0, 0));
+        int _deaths = 0;
+        _spawner.SpawnEnemy(Resources.Load<EnemyBase>("Prefabs/Enemies/Skully"), () => _deaths++);
+        Assert.True(EngineHost.StepUntil(() => _player.Stats.MinHP < 3f, 1200));
+        Assert.Equal(2f, _player.Stats.MinHP);
+        var _skully = Object.FindObjectOfType<Enemy_Skully>();
+        Assert.Contains("Skull_Attack", _skully.GetComponentInChildren<Animator>().statesPlayed);
+
+        Hit(_skully.transform.position, 6f, _player);
+        Assert.Equal(0f, _skully.GetComponent<Stats>().MinHP);
+        Assert.False(_skully.GetComponent<NavMeshAgent>().enabled);
+        Assert.Equal("Untagged", _skully.tag);
+        Assert.False(_skully.transform.Find("DamageVolume").gameObject.activeSelf);
+        Assert.Equal(1, _deaths);
+        Assert.Equal(5, _player.Inventory.Exp);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void DemonSkullFiresItsPooledProjectileOnlyOnceItSeesThePlayer()
+    {
+        var (_player, _spawner) = Arena(new Vector3(9, 0, 0));
+        var _demon = Enemy<Enemy_DemonSkull>(4f, 1f);
+        var _shot = new GameObject("Fireball");
+        _shot.SetActive(false);
+        _shot.AddComponent<Rigidbody>().useGravity = false;
+        _shot.AddComponent<SphereCollider>().isTrigger = true;
+        var _projectile = _shot.AddComponent<Projectile>();
+        Set(_projectile, "onCollision", new UnityEvent());
+        Set(_projectile, "explosionSoundSource", _shot.AddComponent<AudioSource>());
+        Set(_projectile, "explosionSounds", new[] { new AudioClip { name = "Sfx_Explode" } });
+        var _pool = ScriptableObject.CreateInstance<ScriptablePoolContainer>();
+        Set(_pool, "prefab", _shot);
+        Set(_demon, "fireProjectilePool", _pool);
+        Set(_demon, "fireSound", new AudioClip { name = "Sfx_Fire" });
+        _spawner.SpawnEnemy(_demon, () => { });
+
+        Assert.True(EngineHost.StepUntil(() => Object.FindObjectOfType<Projectile>() != null, 1200));
+        var _live = Object.FindObjectOfType<Enemy_DemonSkull>();
+        Projectile _first = Object.FindObjectOfType<Projectile>();
+        // Its 5-unit sight ray reaches the player's capsule only from here on.
+        Assert.InRange(Vector3.Distance(_live.transform.position, _player.transform.position), 4.5f, 5.31f);
+        Assert.True(EngineHost.StepUntil(() => _player.Stats.MinHP < 3f, 300));
+        Assert.Equal(2.5f, _player.Stats.MinHP);
+
+        // Later shots reuse the pooled fireball once it has gone out.
+        Assert.False(EngineHost.StepUntil(() => Object.FindObjectsOfType<Projectile>().Any(p => p != _first), 360));
+        Assert.True(Object.FindObjectsOfType<AudioSource>().Sum(a => a.played.Count(c => c.name == "Sfx_Fire")) >= 3);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void EvilKnightStrikesThePlayerInFrontWithThreeGroundHits()
+    {
+        var (_player, _spawner) = Arena(new Vector3(5, 0, 3));
+        var _knight = Enemy<Enemy_EvilKnight>(4f, 2f);
+        Set(_knight, "attackDistance", 1.5f);
+        Set(_knight, "attackTime", 1f);
+        Set(_knight, "attackDamage", 1f);
+        _spawner.SpawnEnemy(_knight, () => { });
+
+        Assert.True(EngineHost.StepUntil(() => _player.Stats.MinHP < 3f, 1200));
+        EngineHost.StepSeconds(0.25f);
+        var _live = Object.FindObjectOfType<Enemy_EvilKnight>();
+        Vector3 _toPlayer = (_player.transform.position - _live.transform.position).normalized;
+        Assert.True(Vector3.Dot(_live.transform.forward, _toPlayer) >= 0.9f);
+        var _hits = Object.FindObjectsOfType<DamageVolume>().Select(v => Vector3.Distance(v.transform.position, _live.transform.position)).OrderBy(d => d);
+        Assert.Equal(new[] { 1f, 2f, 3f }, _hits.Select(d => (float)System.Math.Round(d, 2)));
+        // The first hit leaves the player invulnerable through the other two.
+        Assert.Equal(2f, _player.Stats.MinHP);
+        Assert.Equal("Attack2", _live.GetComponentInChildren<Animator>().lastState);
+    }
+
+    [Fact]
+    public void BossJumpSlamsAndBelowHalfHPHidesBehindFourMinions()
+    {
+        var (_player, _spawner) = Arena(new Vector3(6, 0, 0));
+        var _boss = Enemy<Enemy_Boss_OneEye>(10f, 2f);
+        Child(_boss.gameObject, "Slam", false).AddComponent<DamageVolume>();
+        Set(_boss, "damageVolumeAir", Child(_boss.gameObject, "Air", false).AddComponent<DamageVolume>());
+        Set(_boss, "jumpSpeed", 6f);
+        Set(_boss, "baseSpeed", 2f);
+        Set(_boss, "spawnMinion", Resources.Load<EnemyBase>("Prefabs/Enemies/Skully"));
+        _spawner.SpawnEnemy(_boss, () => { });
+
+        Assert.True(EngineHost.StepUntil(() => _player.Stats.MinHP < 3f, 1200));
+        var _live = Object.FindObjectOfType<Enemy_Boss_OneEye>();
+        Stats _stats = _live.GetComponent<Stats>();
+        Assert.Equal(2.5f, _player.Stats.MinHP);
+        Assert.Equal(new[] { "JumpUp", "JumpDown" }, _live.GetComponentInChildren<Animator>().statesPlayed);
+        EngineHost.StepSeconds(1f);
+        // Pushed two units straight away from where the boss landed.
+        Assert.Equal(2f, Vector3.Distance(_player.transform.position, _live.transform.position), 0);
+        _player.Stats.SetInvulnerable(0f, true);
+
+        Hit(_live.transform.position, 6f, _player);
+        EngineHost.StepSeconds(2.5f);
+        var _minions = Object.FindObjectsOfType<Enemy_Skully>();
+        Assert.Equal(4, _minions.Length);
+        Hit(_live.transform.position, 1f, _player);
+        Assert.Equal(4f, _stats.MinHP);
+
+        foreach (var _minion in _minions) Hit(_minion.transform.position, 6f, _player);
+        EngineHost.StepSeconds(1.5f);
+        Assert.False(_stats.IsInvulnerable);
+        Hit(_live.transform.position, 1f, _player);
+        Assert.Equal(3f, _stats.MinHP);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}
