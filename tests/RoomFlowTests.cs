@@ -41,14 +41,14 @@ public class RoomFlowTests : GameTest
 
     static AnimationCurve Linear() => new AnimationCurve(new Keyframe { time = 0, value = 0 }, new Keyframe { time = 1, value = 1 });
 
-    // A RoomAction whose events record their names.
+    // A RoomAction whose events record their names without "On".
     void RecordEvents(Room r, Action _onEnd = null)
     {
         var _action = Put<RoomAction>(In(r));
-        foreach (var (_field, _name) in new[] { ("OnRoomEntered", "Entered"), ("OnRoomExit", "Exited"), ("OnCombatStart", "CombatStart"), ("OnCombatStop", "CombatEnd") })
+        foreach (string _field in new[] { "OnRoomEntered", "OnRoomExit", "OnCombatStart", "OnCombatStop" })
         {
             var _event = new UnityEvent();
-            _event.AddListener(() => { events.Add(_name); if (_name == "CombatEnd") _onEnd?.Invoke(); });
+            _event.AddListener(() => { events.Add(_field.Substring(2)); if (_field == "OnCombatStop") _onEnd?.Invoke(); });
             DungeonScenes.Set(_action, _field, _event);
         }
     }
@@ -131,7 +131,7 @@ public class RoomFlowTests : GameTest
         Assert.Empty(events);
         Assert.True(EngineHost.StepUntil(() => events.Count > 0, 120));
         Assert.True(Vector3.Dot(_door.transform.forward, _door.transform.position - pl.transform.position) < 0);
-        Assert.Equal(new[] { "Entered", "CombatStart" }, events);
+        Assert.Equal(new[] { "RoomEntered", "CombatStart" }, events);
         Wait(2f);
         Assert.True(At(_door.walkPoint.position));
         Assert.Equal("battle", Music().name);
@@ -143,12 +143,11 @@ public class RoomFlowTests : GameTest
 
         // Floor 0: each spawner spawned 1 + random(0) = 1 enemy; combat ends only when both are dead.
         Assert.Equal(1, KillAll(1));
-        Assert.False(Until("CombatEnd", 60));
+        Assert.False(Until("CombatStop", 60));
         UnityEngine.Random.InitState(7);
         Assert.Equal(1, KillAll());
         float _killed = Time.time;
-        Assert.True(Until("CombatEnd", 60));
-        System.IO.File.AppendAllText("/tmp/rf_vals.txt", "combatEnd " + (Time.time - _killed) + " drops " + (All<Key>().Length + All<Heart>().Length + All<Chest>().Length) + " lootpoints " + All<LootSpawnPoint>().Length + "\n");
+        Assert.True(Until("CombatStop", 60));
         Assert.InRange(Time.time - _killed, 0.25f, 0.27f);
         Assert.True(_musicStoppedAtEnd && Played("Sfx_RoomClear") && _portal.activeSelf);
         Assert.Equal("idle", Music().name);
@@ -159,7 +158,7 @@ public class RoomFlowTests : GameTest
         // After combat the door warps the player to the linked door's landing point.
         MoveTo(Outside(_door, 0.25f), 60);
         Assert.True(At(_linked.center.position));
-        Assert.Contains("Exited", events);
+        Assert.Contains("RoomExit", events);
 
         MoveTo(_portal.transform.position);
         Assert.True(NextPlayer());
@@ -188,7 +187,7 @@ public class RoomFlowTests : GameTest
         // Combat starts on the trigger frame; the player is not walked in.
         Vector3 _outside = Outside(_boss.doors.Back, 0.3f);
         MoveTo(_outside, 1);
-        Assert.Equal(new[] { "Entered", "CombatStart" }, events);
+        Assert.Equal(new[] { "RoomEntered", "CombatStart" }, events);
         Wait(2f);
         Assert.True(At(_outside));
         Assert.Equal(_expected, KillAll());
@@ -243,7 +242,6 @@ public class RoomFlowTests : GameTest
             Assert.True(pl.Stats.MinHP == _hp || _wasUp || _volume.activeSelf);
             _hp = pl.Stats.MinHP;
         }
-        System.IO.File.AppendAllText("/tmp/rf_vals.txt", "spikes hp " + _hp + "\n");
         Assert.True(_hp < 3);
 
         _traps.ToggleTraps(false);
@@ -286,10 +284,10 @@ public class RoomFlowTests : GameTest
 
         // Entered shows the powerup; the player's entry into the gauntlet starts combat, the bridge closes.
         MoveTo(Outside(_room.doors.Left, 0.3f), 40);
-        Assert.Equal(new[] { "Entered" }, events);
+        Assert.Equal(new[] { "RoomEntered" }, events);
         Assert.True(_item.activeSelf);
         MoveTo(_room.transform.position, 70);
-        Assert.Equal(new[] { "Entered", "CombatStart" }, events);
+        Assert.Equal(new[] { "RoomEntered", "CombatStart" }, events);
         Assert.True(Vector3.Distance(_bridge.position, _open + _bridge.right * 3) < 0.01f);
 
         // Looting it swaps the room for the other realm and runs the waves 10 s apart.
@@ -300,15 +298,14 @@ public class RoomFlowTests : GameTest
         Assert.Equal(1, KillAll());
         // The second wave's enemy still lives after the last wave's 10 s: no end yet.
         Wait(23f);
-        Assert.False(_reward.activeSelf || events.Contains("CombatEnd"));
+        Assert.False(_reward.activeSelf || events.Contains("CombatStop"));
         Assert.Equal(1, KillAll());
         // Then the next once-a-second poll, 2 s, and the room is back.
         float _killed = Time.time;
         Assert.True(EngineHost.StepUntil(() => _reward.activeSelf, 300));
-        System.IO.File.AppendAllText("/tmp/rf_vals.txt", "gauntlet reward after " + (Time.time - _killed) + "\n");
         Assert.InRange(Time.time - _killed, 2f, 3.05f);
         Assert.True(_room.gameObject.activeSelf && !_realm.activeSelf && At(_item.transform.position));
-        Assert.True(Until("CombatEnd", 100));
+        Assert.True(Until("CombatStop", 100));
         Wait(1.1f);
         Assert.True(Vector3.Distance(_bridge.position, _open) < 0.01f);
     }
