@@ -72,16 +72,9 @@ namespace DG.Tweening
     public static class TweenExtensions
     {
         public static bool IsPlaying(this Tween t) => t != null && t.active && t.playing;
-        public static bool IsActive(this Tween t) => t != null && t.active;
 
         /// <summary>Jumps to the end value and kills the tween.</summary>
         public static void Complete(this Tween t) { if (t != null && t.active) t.Finish(); }
-
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t == null || !t.active) return;
-            if (complete) t.Finish(); else t.Stop();
-        }
 
         public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
         {
@@ -126,20 +119,5 @@ namespace DG.Tweening
             live.Clear();
             Shake.Reset();
         }
-    }
-
-    /// <summary>Global tween calls.</summary>
-    public static class DOTween
-    {
-        /// <summary>Kills every live tween (optionally jumping each to its end first); returns how many.</summary>
-        public static int KillAll(bool complete = false)
-        {
-            Tween[] all = TweenManager.live.ToArray();
-            foreach (Tween t in all) t.Kill(complete);
-            return all.Length;
-        }
-
-        /// <summary>How many tweens are playing now.</summary>
-        public static int TotalPlayingTweens() => TweenManager.live.Count;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for GoogleMobileAds.Api: the SDK never fills an ad here; initialisation, interstitial loads, shows and destroys are recorded in public static lists (cleared on EngineHost.OnReset).
+// Stand-in for GoogleMobileAds.Api: the SDK never fills an ad here; initialisation, interstitials made, loads and shows are recorded in public static lists (cleared on EngineHost.OnReset).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -31,8 +31,6 @@ namespace GoogleMobileAds.Api
         public static readonly List<string> Shown = new List<string>();
 
         public readonly string AdUnitId;
-        public bool Destroyed { get; private set; }
-        public AdRequest LastRequest { get; private set; }
 
         // Declared as the SDK does; no fill ever arrives, so they are never raised here.
         public event EventHandler<EventArgs> OnAdLoaded;
@@ -47,11 +45,11 @@ namespace GoogleMobileAds.Api
         }
 
         /// <summary>Records the request; no ad is ever loaded.</summary>
-        public void LoadAd(AdRequest request) { LastRequest = request; LoadRequests.Add(AdUnitId); }
+        public void LoadAd(AdRequest request) => LoadRequests.Add(AdUnitId);
 
         public void Show() => Shown.Add(AdUnitId);
 
-        public void Destroy() => Destroyed = true;
+        public void Destroy() { }
     }
 
     internal static class AdRecords

@@ -15,7 +15,7 @@ namespace Rewired
             /// <summary>The same Player object for an id every time.</summary>
             public Player GetPlayer(int playerId)
             {
-                if (!byId.TryGetValue(playerId, out Player p)) byId[playerId] = p = new Player(playerId);
+                if (!byId.TryGetValue(playerId, out Player p)) byId[playerId] = p = new Player();
                 return p;
             }
         }
@@ -24,8 +24,7 @@ namespace Rewired
     /// <summary>A Rewired player; actions map one to one onto Input's axis and button names.</summary>
     public class Player
     {
-        public readonly int id;
-        internal Player(int id) { this.id = id; }
+        internal Player() { }
 
         public float GetAxis(string actionName) => Input.GetAxis(actionName);
         public bool GetButton(string actionName) => Input.GetButton(actionName);

@@ -22,15 +22,6 @@ namespace TMPro
 
     public class TextMeshProUGUI : TMP_Text { }
 
-    /// <summary>A TextMesh Pro input box; holds its text.</summary>
-    public class TMP_InputField : MonoBehaviour
-    {
-        [SerializeField] private string m_Text = "";
-
-        public string text
-        {
-            get => m_Text;
-            set => m_Text = value;
-        }
-    }
+    /// <summary>A TextMesh Pro input box.</summary>
+    public class TMP_InputField : MonoBehaviour { }
 }

@@ -26,9 +26,6 @@ namespace UnityEngine.AI
         public ObstacleAvoidanceType obstacleAvoidanceType { get => m_ObstacleAvoidanceType; set => m_ObstacleAvoidanceType = value; }
         public bool updateRotation { get; set; } = true;
         public bool updatePosition { get; set; } = true;
-        public bool isOnNavMesh => isActiveAndEnabled;
-        public bool hasPath => m_HasPath;
-        public bool pathPending => false;
         public Vector3 velocity => m_Velocity;
 
         public Vector3 nextPosition
@@ -61,8 +58,6 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public void ResetPath() { if (Check("ResetPath")) { m_HasPath = false; m_Velocity = Vector3.zero; } }
-
         public bool Warp(Vector3 newPosition)
         {
             if (!isActiveAndEnabled) return false;
@@ -71,8 +66,6 @@ namespace UnityEngine.AI
             m_Velocity = Vector3.zero;
             return true;
         }
-
-        public void Move(Vector3 offset) { Sync(); nextPosition = m_NextPosition + Flat(offset); }
 
         Vector3 Pos { get { Sync(); return m_NextPosition; } }
 

@@ -23,8 +23,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float pitch, volume;
-        public bool oneShot, loop;
-        public float time;   // Time.unscaledTime when it started
+        public bool oneShot;
         public override string ToString() => (clip != null ? clip.name : "null") + (oneShot ? " (one shot)" : "") + " pitch " + pitch + " volume " + volume;
     }
 
@@ -35,7 +34,6 @@ namespace UnityEngine
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private bool m_Loop;
         [SerializeField] private bool m_PlayOnAwake = true;
-        [SerializeField] private float m_SpatialBlend;
         [SerializeField] private Audio.AudioMixerGroup m_Output;
 
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
@@ -43,7 +41,6 @@ namespace UnityEngine
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public bool loop { get => m_Loop; set => m_Loop = value; }
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = Mathf.Clamp01(value); }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get => m_Output; set => m_Output = value; }
 
         // Stand-in records: every clip started (Play and PlayOneShot), and the same with pitch and volume.
@@ -64,12 +61,11 @@ namespace UnityEngine
                 return Time.unscaledTime - startedAt < m_Clip.length / speed;
             }
         }
-        public float time => playing ? Time.unscaledTime - startedAt : 0f;
 
         void Log(AudioClip c, bool oneShot)
         {
             (played ??= new List<AudioClip>()).Add(c);
-            (playLog ??= new List<AudioPlay>()).Add(new AudioPlay { clip = c, pitch = m_Pitch, volume = m_Volume, oneShot = oneShot, loop = !oneShot && m_Loop, time = Time.unscaledTime });
+            (playLog ??= new List<AudioPlay>()).Add(new AudioPlay { clip = c, pitch = m_Pitch, volume = m_Volume, oneShot = oneShot });
         }
 
         public void Play()

@@ -7,9 +7,6 @@ namespace UnityEngine
     {
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private float m_Aspect;   // 0: follows the screen
-        [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private float m_FarClipPlane = 1000f;
-        [SerializeField] private int m_CullingMask = -1;
 
         // The first enabled camera on an active object tagged MainCamera, else the first such camera; null when none.
         public static Camera main
@@ -27,14 +24,8 @@ namespace UnityEngine
             }
         }
 
-        // Vertical field of view in degrees.
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-        // Width over height: the screen's unless set (ResetAspect goes back to the screen's).
+        // Width over height: the screen's unless set.
         public float aspect { get => m_Aspect > 0f ? m_Aspect : (float)Screen.width / Screen.height; set => m_Aspect = value; }
-        public void ResetAspect() => m_Aspect = 0f;
-        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
-        public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
-        public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
@@ -50,40 +41,32 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional, Point, Area }
-
     public class Light : Behaviour
     {
-        [SerializeField] private LightType m_Type = LightType.Point;
         [SerializeField] private float m_Intensity = 1f;
         [SerializeField] private float m_Range = 10f;
-        [SerializeField] private Color m_Color = Color.white;
-        public LightType type { get => m_Type; set => m_Type = value; }
         public float intensity { get => m_Intensity; set => m_Intensity = value; }
         public float range { get => m_Range; set => m_Range = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
     }
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
+        public int width, height;
     }
 
-    // A 1920 x 1080 display; SetResolution changes width, height and fullScreen (the display's currentResolution stays).
+    // A 1920 x 1080 display; SetResolution changes width and height (the display's currentResolution stays).
     public static class Screen
     {
         static Screen() { EngineHost.OnReset += Reset; }
-        static void Reset() { width = 1920; height = 1080; fullScreen = true; sleepTimeout = -2; }
+        static void Reset() { width = 1920; height = 1080; sleepTimeout = -2; }
 
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
         public static int sleepTimeout { get; set; } = -2;   // SleepTimeout.SystemSetting; -1 is NeverSleep
-        public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = 1920, height = 1080 };
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            Screen.width = width; Screen.height = height; fullScreen = fullscreen;
+            Screen.width = width; Screen.height = height;
         }
     }
 

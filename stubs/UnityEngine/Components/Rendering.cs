@@ -1,19 +1,15 @@
-// Stand-in for UnityEngine renderers (Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer, MeshFilter, TextMesh) and art (Material, Shader, Mesh, Texture, Texture2D, Sprite): nothing is drawn; settings are kept.
+// Stand-in for UnityEngine renderers (Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer, MeshFilter, TextMesh) and art (Material, Shader, Mesh, Sprite): nothing is drawn; settings are kept.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     // Art placeholders.
-    public class Texture : Object { }
-    public class Texture2D : Texture { }
     public class Sprite : Object { }
 
     public class Shader : Object
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-        static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
-        static Shader() { EngineHost.OnReset += () => { lock (found) found.Clear(); }; }
 
         // The same number for the same name, for the run.
         public static int PropertyToID(string name)
@@ -22,15 +18,6 @@ namespace UnityEngine
             {
                 if (!ids.TryGetValue(name ?? "", out int id)) ids[name ?? ""] = id = ids.Count + 1;
                 return id;
-            }
-        }
-        // A placeholder named so (the same one each time until the host resets).
-        public static Shader Find(string name)
-        {
-            lock (found)
-            {
-                if (!found.TryGetValue(name ?? "", out var s) || s == null) found[name ?? ""] = s = new Shader { name = name };
-                return s;
             }
         }
     }
@@ -44,7 +31,6 @@ namespace UnityEngine
         static readonly int ColorId = Shader.PropertyToID("_Color");
 
         public Material() { }
-        public Material(Shader shader) { m_Shader = shader; }
         // A copy: name, shader and properties.
         public Material(Material source)
         {
@@ -72,19 +58,13 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh;
-        public int subMeshIndex;
         public Matrix4x4 transform;
     }
 
-    // Art placeholder; CombineMeshes records the meshes it was given.
+    // Art placeholder; CombineMeshes does nothing.
     public class Mesh : Object
     {
-        [NonSerialized] public List<Mesh> combinedFrom = new List<Mesh>();   // stand-in record
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
-        {
-            combinedFrom = new List<Mesh>();
-            if (combine != null) foreach (var c in combine) combinedFrom.Add(c.mesh);
-        }
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true) { }
     }
 
     public class MeshFilter : Component
@@ -140,25 +120,11 @@ namespace UnityEngine
             get => m_Materials != null && m_Materials.Length > 0 ? Instance(0) : null;
             set { sharedMaterial = value; Own(value); }
         }
-        public Material[] materials
-        {
-            get
-            {
-                if (m_Materials == null) return new Material[0];
-                for (int i = 0; i < m_Materials.Length; i++) Instance(i);
-                return (Material[])m_Materials.Clone();
-            }
-            set { sharedMaterials = value; if (value != null) foreach (var m in value) Own(m); }
-        }
     }
 
     public class MeshRenderer : Renderer { }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-        [SerializeField] private Mesh m_Mesh;
-        public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
-    }
+    public class SkinnedMeshRenderer : Renderer { }
 
     public class SpriteRenderer : Renderer
     {
@@ -182,16 +148,12 @@ namespace UnityEngine
             if (index < 0 || index >= positionCount) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
             m_Positions[index] = position;
         }
-        public Vector3 GetPosition(int index) => m_Positions[index];
-        public void SetPositions(Vector3[] positions) { positionCount = positions.Length; Array.Copy(positions, m_Positions, positions.Length); }
     }
 
     public class TextMesh : Component
     {
         [SerializeField] private string m_Text = "";
-        [SerializeField] private Color m_Color = Color.white;
         public string text { get => m_Text; set => m_Text = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
     }
 }
 

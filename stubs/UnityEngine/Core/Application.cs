@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public static int targetFrameRate { get; set; } = -1;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         internal static void Reset() { targetFrameRate = -1; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Coroutine and the yield instructions (engine): WaitForSeconds, WaitForSecondsRealtime, WaitUntil, WaitWhile, AsyncOperation...
+// Stand-in for UnityEngine.Coroutine and the yield instructions (engine): WaitForSeconds, WaitForSecondsRealtime, WaitUntil, AsyncOperation...
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,20 +46,11 @@ namespace UnityEngine
         public override bool keepWaiting => !m_Predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_Done;
         public bool isDone => m_Done;
-        public float progress => m_Done ? 1f : allowSceneActivation ? 0f : 0.9f;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() { m_Done = true; completed?.Invoke(this); }
     }
@@ -68,7 +59,6 @@ namespace UnityEngine
     {
         internal enum Wait { None, Frame, Seconds, Custom, Routine, Operation, EndOfFrame }
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Root;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
         internal Wait m_Wait;
@@ -86,7 +76,7 @@ namespace UnityEngine
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { m_Owner = owner, m_Root = routine };
+            var c = new Coroutine { m_Owner = owner };
             c.m_Stack.Push(routine);
             owner.m_Coroutines.Add(c); s_All.Add(c);
             Advance(c);

@@ -13,13 +13,9 @@ namespace UnityEngine
             if (EngineHost.ConsoleOutput) Console.WriteLine("[" + type + "] " + message);
         }
         public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null");
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write(LogType.Error, message?.ToString() ?? "Null");
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) { EngineHost.Exceptions.Add(exception); Write(LogType.Exception, exception.ToString()); }
-        public static void LogException(Exception exception, Object context) => LogException(exception);
     }
 }

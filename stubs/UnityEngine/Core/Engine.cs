@@ -39,7 +39,7 @@ namespace UnityEngine
                 if (type.IsDefined(typeof(DisallowMultipleComponent), true) && go.GetComponent(type) != null)
                 { Debug.LogWarning("Can't add " + type.Name + " to " + go.name + ": it disallows multiple components."); return null; }
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    foreach (var t in new[] { rc.m_Type0, rc.m_Type1 })
                         if (t != null && !t.IsAbstract && go.GetComponent(t) == null) AddComponent(go, t, true);
             }
             var c = NewComponent(type, go);
@@ -215,11 +215,6 @@ namespace UnityEngine
         }
 
         internal static void Compact() => s_Live.RemoveAll(c => { if (c.m_Registered) return false; c.m_InList = false; return true; });
-
-        internal static void SendToAll(string message, object arg)
-        {
-            foreach (var c in s_Live.ToArray()) if (c.m_Registered && !c.m_Destroyed && c.m_GameObject.Live) Messages.SendArg(c, message, arg);
-        }
 
         internal static void Clear()
         {

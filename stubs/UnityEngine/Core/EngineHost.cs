@@ -54,7 +54,6 @@ namespace UnityEngine
         public static void Step(float dt = 1f / 60f)
         {
             Time.s_Frame++;
-            Time.s_UnscaledDelta = dt;
             Time.s_Delta = dt * Time.s_TimeScale;
             Time.s_Time += Time.s_Delta;
             Time.s_Unscaled += dt;
@@ -119,8 +118,6 @@ namespace UnityEngine
         public static void SetButton(string name, bool held) => Input.Set(Input.ButtonId(name), held);
         public static void SetAxis(string name, float value) => Input.SetAxis(name, value);
         public static void SetKey(KeyCode key, bool held) => Input.Set(Input.KeyId(key), held);
-        /// <summary>Sends OnApplicationPause(paused) to every component on active scene objects.</summary>
-        public static void ApplicationPause(bool paused) => Engine.SendToAll("OnApplicationPause", paused);
 
         static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
         static void Raise(Action ev) { if (ev != null) foreach (Action h in ev.GetInvocationList()) Guard(h); }

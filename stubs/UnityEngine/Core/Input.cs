@@ -1,37 +1,34 @@
-// Stand-in for UnityEngine.Input and KeyCode (engine): keys, named buttons and axes whose state the host sets; down/up last one frame.
+// Stand-in for UnityEngine.Input and KeyCode (engine): keys, named buttons and axes whose state the host sets; down lasts one frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public static class Input
     {
-        static readonly HashSet<string> s_Held = new HashSet<string>(), s_PendDown = new HashSet<string>(), s_PendUp = new HashSet<string>();
-        static HashSet<string> s_Down = new HashSet<string>(), s_Up = new HashSet<string>();
+        static readonly HashSet<string> s_Held = new HashSet<string>(), s_PendDown = new HashSet<string>();
+        static HashSet<string> s_Down = new HashSet<string>();
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
         internal static void Set(string id, bool held)
         {
             if (held && s_Held.Add(id)) s_PendDown.Add(id);
-            else if (!held && s_Held.Remove(id)) s_PendUp.Add(id);
+            else if (!held) s_Held.Remove(id);
         }
         internal static void SetAxis(string name, float value) => s_Axes[name] = value;
         internal static void BeginFrame()
         {
-            s_Down = new HashSet<string>(s_PendDown); s_Up = new HashSet<string>(s_PendUp);
-            s_PendDown.Clear(); s_PendUp.Clear();
+            s_Down = new HashSet<string>(s_PendDown);
+            s_PendDown.Clear();
         }
-        internal static void Reset() { s_Held.Clear(); s_PendDown.Clear(); s_PendUp.Clear(); s_Down.Clear(); s_Up.Clear(); s_Axes.Clear(); }
+        internal static void Reset() { s_Held.Clear(); s_PendDown.Clear(); s_Down.Clear(); s_Axes.Clear(); }
         static string K(KeyCode k) => "key:" + k;
         static string B(string n) => "button:" + n;
 
         public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
         public static bool GetButton(string buttonName) => s_Held.Contains(B(buttonName));
         public static bool GetButtonDown(string buttonName) => s_Down.Contains(B(buttonName));
-        public static bool GetButtonUp(string buttonName) => s_Up.Contains(B(buttonName));
         public static bool GetKey(KeyCode key) => s_Held.Contains(K(key));
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(K(key));
-        public static bool GetKeyUp(KeyCode key) => s_Up.Contains(K(key));
         internal static string KeyId(KeyCode k) => K(k);
         internal static string ButtonId(string n) => B(n);
     }

@@ -11,10 +11,7 @@ namespace UnityEngine
     public static class Resources
     {
         public static Object Load(string path) => AssetLoader.Load(path, typeof(Object));
-        public static Object Load(string path, Type systemTypeInstance) => AssetLoader.Load(path, systemTypeInstance);
         public static T Load<T>(string path) where T : Object => AssetLoader.Load(path, typeof(T)) as T;
-        public static Object[] LoadAll(string path) => AssetLoader.LoadAll(path, typeof(Object)).ToArray();
-        public static Object[] LoadAll(string path, Type systemTypeInstance) => AssetLoader.LoadAll(path, systemTypeInstance).ToArray();
         public static T[] LoadAll<T>(string path) where T : Object => AssetLoader.LoadAll(path, typeof(T)).ConvertAll(o => (T)o).ToArray();
     }
 
@@ -131,7 +128,7 @@ namespace UnityEngine
                 }
                 foreach (var c in go.m_Components.ToArray())
                     foreach (RequireComponent rc in c.GetType().GetCustomAttributes(typeof(RequireComponent), true))
-                        foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                        foreach (var rt in new[] { rc.m_Type0, rc.m_Type1 })
                             if (rt != null && !rt.IsAbstract && go.GetComponent(rt) == null) Engine.AddComponent(go, rt, false);
             }
             if (el.TryGetProperty("children", out var children))

@@ -21,17 +21,11 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneData m_Data;
         internal Scene(SceneData data) { m_Data = data; }
         public string name => m_Data?.m_Name;
-        public int buildIndex => m_Data?.m_BuildIndex ?? -1;
         public int handle => m_Data?.m_Handle ?? 0;
-        public bool isLoaded => m_Data != null && m_Data.m_Loaded;
-        public int rootCount => m_Data?.m_Roots.Count ?? 0;
-        public bool IsValid() => m_Data != null;
         public GameObject[] GetRootGameObjects() => m_Data == null ? new GameObject[0] : m_Data.m_Roots.FindAll(g => !g.m_Destroyed).ToArray();
         public bool Equals(Scene other) => m_Data == other.m_Data;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => handle;
-        public static bool operator ==(Scene a, Scene b) => a.m_Data == b.m_Data;
-        public static bool operator !=(Scene a, Scene b) => a.m_Data != b.m_Data;
     }
 
     public static class SceneManager
@@ -57,7 +51,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => new Scene(ActiveData());
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneBuildIndex, mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             string n = Short(sceneName);
@@ -151,7 +144,6 @@ namespace UnityEngine.SceneManagement
             if (s_Kept != null) foreach (var go in s_Kept.m_Roots.ToArray()) Engine.ActivateTree(go);
             if (r.mode == LoadSceneMode.Single)
             {
-                Time.s_LevelLoad = Time.s_Time;
                 Raise(activeSceneChanged, h => h(new Scene(old), new Scene(d)));
             }
             Raise(sceneLoaded, h => h(new Scene(d), r.mode));

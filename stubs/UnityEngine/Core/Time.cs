@@ -3,18 +3,14 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double s_Time, s_Unscaled, s_FixedTime, s_LevelLoad;
-        internal static float s_Delta, s_UnscaledDelta, s_TimeScale = 1f, s_FixedDelta = 1f / 60f;
+        internal static double s_Time, s_Unscaled, s_FixedTime;
+        internal static float s_Delta, s_TimeScale = 1f, s_FixedDelta = 1f / 60f;
         internal static int s_Frame;
         internal static bool s_InFixed;
 
         public static float time => (float)(s_InFixed ? s_FixedTime : s_Time);
         public static float deltaTime => s_InFixed ? s_FixedDelta : s_Delta;
-        public static float unscaledDeltaTime => s_UnscaledDelta;
         public static float unscaledTime => (float)s_Unscaled;
-        public static float realtimeSinceStartup => (float)s_Unscaled;
-        public static float fixedTime => (float)s_FixedTime;
-        public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoad);
         public static int frameCount => s_Frame;
         /// <summary>Default 1/60 s, so the default 60 Hz EngineHost.Step runs one FixedUpdate per frame.</summary>
         public static float fixedDeltaTime { get => s_FixedDelta; set => s_FixedDelta = value > 0.0001f ? value : 0.0001f; }
@@ -26,7 +22,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            s_Time = s_Unscaled = s_FixedTime = s_LevelLoad = 0; s_Delta = s_UnscaledDelta = 0f;
+            s_Time = s_Unscaled = s_FixedTime = 0; s_Delta = 0f;
             s_TimeScale = 1f; s_FixedDelta = 1f / 60f; s_Frame = 0; s_InFixed = false;
         }
     }

@@ -29,10 +29,6 @@ namespace UnityEngine
             return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
         }
 
-        public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-        public void Encapsulate(Bounds o) { Encapsulate(o.min); Encapsulate(o.max); }
-        public void Expand(float amount) => extents += new Vector3(amount, amount, amount) * 0.5f;
-
         public Vector3 ClosestPoint(Vector3 p)
         {
             Vector3 a = min, b = max;

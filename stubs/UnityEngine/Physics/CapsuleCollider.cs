@@ -11,7 +11,6 @@ namespace UnityEngine
         public Vector3 center { get => m_Center; set => m_Center = value; }
         public float radius { get => m_Radius; set => m_Radius = value; }
         public float height { get => m_Height; set => m_Height = value; }
-        public int direction { get => m_Direction; set => m_Direction = value; }
 
         public override Bounds bounds => CapsuleBox(m_Center, m_Radius, m_Height, Mathf.Clamp(m_Direction, 0, 2));
     }

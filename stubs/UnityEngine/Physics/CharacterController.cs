@@ -8,15 +8,11 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private float m_Radius = 0.5f;
         [SerializeField] private float m_Height = 2f;
-        private Vector3 lastVelocity;
         private CollisionFlags lastFlags;
 
         public Vector3 center { get => m_Center; set => m_Center = value; }
         public float radius { get => m_Radius; set => m_Radius = value; }
         public float height { get => m_Height; set => m_Height = value; }
-        public Vector3 velocity => lastVelocity;
-        public bool isGrounded => (lastFlags & CollisionFlags.Below) != 0;
-        public CollisionFlags collisionFlags => lastFlags;
 
         public override Bounds bounds => CapsuleBox(m_Center, m_Radius, m_Height, 1);
 
@@ -31,8 +27,6 @@ namespace UnityEngine
             lastFlags = CollisionFlags.None;
             if (n.y <= floor && motion.y <= 0f) { n.y = floor; lastFlags = CollisionFlags.Below; }
             transform.position = n;
-            float dt = Time.deltaTime;
-            lastVelocity = dt > 0f ? (n - p) / dt : Vector3.zero;
             return lastFlags;
         }
     }

@@ -8,7 +8,6 @@ namespace UnityEngine
         public Collider collider { get; }
         public Vector3 relativeVelocity { get; }
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
         // As in Unity: the hit Rigidbody's transform when there is one, else the collider's.
         public Transform transform { get { Rigidbody rb = rigidbody; return rb != null ? rb.transform : collider != null ? collider.transform : null; } }
     }

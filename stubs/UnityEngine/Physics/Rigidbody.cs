@@ -13,15 +13,12 @@ namespace UnityEngine
         private Vector3 m_Velocity, m_AngularVelocity, pendingAcceleration;
         private bool sleeping;
 
-        public float mass { get => m_Mass; set => m_Mass = Mathf.Max(1e-7f, value); }
         public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
         public bool isKinematic { get => m_IsKinematic; set { if (m_IsKinematic && !value) sleeping = false; m_IsKinematic = value; } }
         public Vector3 velocity { get => m_Velocity; set { m_Velocity = value; if (value != Vector3.zero) sleeping = false; } }
-        public Vector3 angularVelocity { get => m_AngularVelocity; set { m_AngularVelocity = value; if (value != Vector3.zero) sleeping = false; } }
 
         public bool IsSleeping() => sleeping;
         public void Sleep() { sleeping = true; m_Velocity = m_AngularVelocity = pendingAcceleration = Vector3.zero; }
-        public void WakeUp() { sleeping = false; }
 
         // Force and Acceleration act over the next physics step; Impulse and VelocityChange at once.
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)

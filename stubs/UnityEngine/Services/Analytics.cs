@@ -3,14 +3,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+    public enum AnalyticsResult { Ok, AnalyticsDisabled, InvalidData }
 
     // Stand-in record of one event.
     public class AnalyticsEventRecord
     {
         public string name;
         public Dictionary<string, object> data;   // a copy of what was passed (empty when none)
-        public override string ToString() => name + " (" + data.Count + " values)";
     }
 
     public static class Analytics

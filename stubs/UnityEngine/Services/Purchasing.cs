@@ -5,10 +5,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum ProductType { Consumable, NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum InitializationFailureReason { NoProductsAvailable }
+    public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
     public interface IPurchasingModule { }
     public interface IExtensionProvider { }
@@ -24,9 +24,7 @@ namespace UnityEngine.Purchasing
     public interface IStoreController
     {
         ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public class StandardPurchasingModule : IPurchasingModule
@@ -37,7 +35,6 @@ namespace UnityEngine.Purchasing
 
     // Store names for IDs.
     public static class GooglePlay { public const string Name = "GooglePlay"; }
-    public static class AppleAppStore { public const string Name = "AppleAppStore"; }
     public static class MacAppStore { public const string Name = "MacAppStore"; }
 
     // Per-store product ids: { "id_on_store", StoreName.Name }.
@@ -52,24 +49,19 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; }
-        public string storeSpecificId { get; }
-        public ProductType type { get; }
-        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId; this.type = type; }
-        public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
+        public ProductDefinition(string id, ProductType type) { this.id = id; }
     }
 
     public class Product
     {
         public ProductDefinition definition { get; }
-        public bool availableToPurchase => true;
         public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
         public bool hasReceipt => !string.IsNullOrEmpty(receipt);
         internal Product(ProductDefinition definition) { this.definition = definition; }
 
         internal void Pay()
         {
-            transactionID = "standin-" + definition.id;
+            string transactionID = "standin-" + definition.id;
             receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + transactionID + "\",\"Payload\":\"\"}";
         }
     }
@@ -80,13 +72,11 @@ namespace UnityEngine.Purchasing
         internal ProductCollection(Product[] products) { this.products = products; }
         public Product[] all => (Product[])products.Clone();
         public Product WithID(string id) => Array.Find(products, p => p.definition.id == id);
-        public Product WithStoreSpecificID(string id) => Array.Find(products, p => p.definition.storeSpecificId == id);
     }
 
     public class PurchaseEventArgs
     {
-        public Product purchasedProduct { get; }
-        internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
+        internal PurchaseEventArgs() { }
     }
 
     public class ConfigurationBuilder
@@ -94,7 +84,6 @@ namespace UnityEngine.Purchasing
         internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
         ConfigurationBuilder() { }
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
-        public ConfigurationBuilder AddProduct(string id, ProductType type) => AddProduct(id, type, null);
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
             products.RemoveAll(p => p.id == id);
@@ -151,9 +140,8 @@ namespace UnityEngine.Purchasing
                 if (product == null) return;
                 if (!IsPaid(product.definition.id)) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
                 product.Pay();
-                listener.ProcessPurchase(new PurchaseEventArgs(product));
+                listener.ProcessPurchase(new PurchaseEventArgs());
             }
-            public void ConfirmPendingPurchase(Product product) { }
         }
     }
 }

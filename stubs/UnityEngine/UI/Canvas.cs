@@ -1,15 +1,7 @@
 // Stand-in for UnityEngine.Canvas and CanvasGroup (engine UI): nothing is drawn; settings are kept.
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-    public class Canvas : Behaviour
-    {
-        [SerializeField] private RenderMode m_RenderMode;
-        [SerializeField] private int m_SortingOrder;
-        public RenderMode renderMode { get => m_RenderMode; set => m_RenderMode = value; }
-        public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-    }
+    public class Canvas : Behaviour { }
 
     public class CanvasGroup : Behaviour
     {
