@@ -57,23 +57,23 @@ public class DamageEffect_DropItem : MonoBehaviour, IDamageable
                weights[i] = droppableObjects[i].dropChance / sumOfWeights;
            }
 
-           // A random fraction from 0 to 0.99. The entry whose share lies nearest to it is picked.
+           // A random fraction from 0 to 0.99. The entry in whose cumulative share it falls is picked.
            float index = UnityEngine.Random.Range(0, 100) * 0.01f;
-           int closestIndex = -1;
-           float closestValue = Mathf.Infinity;
+           int pickedIndex = weights.Length - 1;
+           float cumulativeShare = 0f;
 
            for(int i = 0; i < weights.Length; i++)
            {
-               float difference = Mathf.Abs(index - weights[i]);
+               cumulativeShare += weights[i];
 
-               if(difference < closestValue)
+               if(index < cumulativeShare)
                {
-                   closestIndex = i;
-                   closestValue = difference;
+                   pickedIndex = i;
+                   break;
                }
            }
 
-           dropID = closestIndex;
+           dropID = pickedIndex;
        }
 
        else if(droppableObjects.Length == 1)

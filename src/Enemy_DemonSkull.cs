@@ -56,9 +56,7 @@ public class Enemy_DemonSkull : EnemyBase, IDamageable
 
 	IEnumerator AIUpdate()
 	{
-		// The loop only ends when the player's MaxHP drops to zero or the coroutine is stopped
-		// from outside.
-		while (player.Stats.MaxHP > 0)
+		while (Player.isAlive)
 		{
 			yield return updateWaitTime;
 

@@ -90,10 +90,10 @@ public class Inventory : AppBase
             Upgrade_Data playerData = dataUpgradeModule.GetDataByDictionaryIndex (upgradeInfoList[i].index);
             if(playerData == null)
             {
-                // Removes the entry by list position while still iterating; the next item moves
-                // into this slot and is skipped on this pass.
                 playerProgression.RemoveUpgradeData (i);
                 Debug.LogFormat ("Removed upgrade info with index: {0}. Because it could not be found.", i);
+                // The next entry has moved into this slot.
+                i--;
                 continue;
             }
 

@@ -210,7 +210,7 @@ public class LevelDataGenerator : AppBase
                 specialRooms[i].maxSegments = _targetSpecials;
                 if (specialRooms[i].maxSegments == 0)
                 {
-                    specialRooms.Remove(specialRooms[i]);
+                    specialRooms.Remove(specialRooms[i--]);
                 }
             }
         }

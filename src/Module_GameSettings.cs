@@ -56,9 +56,9 @@ public class Module_GameSettings : AppModule
 
             SetTextureResolution(data.textureResolution);
             SetAntiAliasing(data.antiAliasing);
-            // Screen scaling is applied last; because it returns early when the value matches
-            // data, a loaded value never resizes the screen.
-            SetScreenResolution(data.screenResolutionScaling);
+            int _scaling = data.screenResolutionScaling;
+            data.screenResolutionScaling = 0;
+            SetScreenResolution(_scaling);
         }
     }
 
@@ -161,9 +161,6 @@ public class Module_GameSettings : AppModule
         Save();
     }
 
-    /// <summary>
-    /// Not saved here, so it only persists when another setting triggers Save.
-    /// </summary>
     public void SetDisplayFPS(bool _set)
     {
         data.displayFPS = _set;
@@ -172,6 +169,8 @@ public class Module_GameSettings : AppModule
         {
             listeners[i].OnShowFPS(_set);
         }
+
+        Save();
     }
 
     public void SetScreenResolution(int _resolution)

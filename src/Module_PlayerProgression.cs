@@ -53,7 +53,7 @@ public class Module_PlayerProgression : AppModule, IPlayerInventory, IPlayerWeap
 
     public int GetRunMinutes()
 	{
-        return new System.DateTime(runTimer.ElapsedTicks).Second;
+        return (int)runTimer.Elapsed.TotalMinutes;
     }
 
     public void AddTextListenerGold(Text _text)

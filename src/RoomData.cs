@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// One cell of the generated floor grid: its location, room type, crucial path flag and its four
 /// doors, indexed by EDirection.
@@ -33,10 +31,6 @@ public class RoomData
         else if (_direction.x == 0 && _direction.y == 1)
         {
             doors[(int)EDirection.Down] = true;
-        }
-        else
-        {
-            Debug.LogFormat("No door for direction {0} in room {1}", _direction, location);
         }
     }
 

@@ -23,7 +23,7 @@ public class StatEffect_LightningDot : StatEffect
 			// enemy takes the same amount this tick.
 			var damage = Random.Range(2, 4);
 			_stats.Damage(damage, _stats.transform.position, _cause);
-			_callback.OnDamageDone(_stats, new DamageInfo(_stats.MinHP, _stats.MaxHP, _stats.transform.position, _stats.transform.position, "Player", 4f), false);	
+			_callback.OnDamageDone(_stats, new DamageInfo(_stats.MinHP, _stats.MaxHP, _stats.transform.position, _stats.transform.position, "Player", damage), false);	
 
 			Beam getBeam = lightningBeamContainer.Retrieve(new Vector3(), new Quaternion()).GetComponent<Beam>();
 			Vector3 pos = _stats.transform.position + Vector3.up * 0.45f;
@@ -38,7 +38,7 @@ public class StatEffect_LightningDot : StatEffect
 				{
 					Stats getTargetStats = raycastHits[i].transform.gameObject.GetComponent<Stats>();
 					getTargetStats.Damage(damage, raycastHits[i].transform.position, raycastHits[i].transform.gameObject);
-					_callback.OnDamageDone(getTargetStats, new DamageInfo(_stats.MinHP, _stats.MaxHP, raycastHits[i].transform.position, _stats.transform.position, "Player", 4f), false);	
+					_callback.OnDamageDone(getTargetStats, new DamageInfo(_stats.MinHP, _stats.MaxHP, raycastHits[i].transform.position, _stats.transform.position, "Player", damage), false);	
 
 					getBeam = lightningBeamContainer.Retrieve(new Vector3(), new Quaternion()).GetComponent<Beam>();
 					Vector3 startPostion = _stats.transform.position + Vector3.up * 0.45f;

@@ -51,7 +51,7 @@ public class Trap_Scythe : TrapBase
         transform.rotation = rotation;
 
         shadow.transform.localPosition = new Vector3((time - 0.5f) * shadowOffsetMultiplier,
-            shadowStartPosition.y, shadowStartPosition.x);
+            shadowStartPosition.y, shadowStartPosition.z);
 
         // Alpha 0.25 at the middle of the swing and -0.25 at either end, so the shadow only shows
         // near the centre.

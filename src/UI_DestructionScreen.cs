@@ -41,7 +41,7 @@ public class UI_DestructionScreen : AppBase
 
     private void Awake()
     {
-        buttonNo.onClick.AddListener(() =>
+        buttonYes.onClick.AddListener(() =>
         {
             if (listenerInterface != null)
                 listenerInterface.OnAccept();
@@ -51,7 +51,7 @@ public class UI_DestructionScreen : AppBase
             gameObject.SetActive(false);
         });
 
-        buttonYes.onClick.AddListener(() =>
+        buttonNo.onClick.AddListener(() =>
         {
             if (listenerInterface != null)
                 listenerInterface.OnDecline();

@@ -207,10 +207,16 @@ public class BootAndSettingsTests : GameTest
         Assert.False(_fps.activeSelf);
         // The scene change dropped the earlier listener.
         Assert.Equal(4, _listener.heard.Count);
+        _settings.SetDisplayFPS(true);
 
         Reboot(("Masked_Settings", PlayerPrefs.GetString("Masked_Settings")));
         Assert.Equal(2, QualitySettings.masterTextureLimit);
         Assert.Equal(8, QualitySettings.antiAliasing);
+        // The saved scale resizes the full-size screen at boot, and the FPS choice was saved.
+        Assert.Equal((1440, 810), (Screen.width, Screen.height));
+        var _reloaded = new Listener();
+        Module<Module_GameSettings>().RequestUpdate(_reloaded);
+        Assert.Equal("fps True", _reloaded.heard[1]);
         Assert.Empty(EngineHost.Exceptions);
     }
 }

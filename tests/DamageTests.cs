@@ -191,4 +191,22 @@ public class DamageTests : GameTest
         Assert.Single(_animator.statesPlayed);
         Assert.Equal(6, _player.Inventory.Exp);
     }
+
+    [Fact]
+    public void EachDropperPicksItsEntryByTheShareOfItsChance()
+    {
+        // Equal chances of 100: every dropper drops, either entry as often.
+        var _coin = new DamageEffect_DropItem.DroppableObject { droppableObject = AppBase.Assets.prefabCoin, dropChance = 100 };
+        var _key = new DamageEffect_DropItem.DroppableObject { droppableObject = AppBase.Assets.prefabKey, dropChance = 100 };
+        for (int i = 0; i < 40; i++)
+        {
+            var _dropper = new GameObject("Dropper");
+            _dropper.SetActive(false);
+            Add<DamageEffect_DropItem>(_dropper, ("droppableObjects", new[] { _coin, _key }));
+            _dropper.SetActive(true);
+            _dropper.GetComponent<DamageEffect_DropItem>().OnDeath();
+        }
+        Assert.Equal(40, Object.FindObjectsOfType<Coin>().Length + Object.FindObjectsOfType<Key>().Length);
+        Assert.InRange(Object.FindObjectsOfType<Coin>().Length, 8, 32);
+    }
 }

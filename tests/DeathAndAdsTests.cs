@@ -66,6 +66,10 @@ public class DeathAndAdsTests : GameTest
         CanvasGroup _hud = _player.transform.Find("HUD").GetComponent<CanvasGroup>();
         GameObject _deathCamera = _player.transform.Find("CameraRig/DeathVCam").gameObject;
         Assert.False(_deathCamera.activeSelf);
+        // The run has lasted 5 min 12 s.
+        var _flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        object _timer = typeof(Module_PlayerProgression).GetField("runTimer", _flags).GetValue(_progression);
+        typeof(System.Diagnostics.Stopwatch).GetField("_elapsed", _flags).SetValue(_timer, 312 * System.Diagnostics.Stopwatch.Frequency);
 
         _player.Stats.Damage(100f, _player.transform.position, null);
         float _died = Time.time;
@@ -81,6 +85,7 @@ public class DeathAndAdsTests : GameTest
         Assert.Equal(1, _event.data["keys"]);
         Assert.Equal(2, _event.data["level"]);
         Assert.Equal("DEATH123", _event.data["seed"]);
+        Assert.Equal(5, _event.data["time"]);
         Assert.True(_deathCamera.activeSelf);
         Assert.Equal(200, _deathCamera.GetComponent<CinemachineVirtualCamera>().m_Priority);
         Assert.True(CameraManager.Instance.unityCamera.GetComponent<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>().enabled);
@@ -101,7 +106,7 @@ public class DeathAndAdsTests : GameTest
         Module_Dungeon.DungeonHistoryInfo _history = Module<Module_Dungeon>().GetDungeonHistoryInfo();
         Assert.Equal(5, _history.goldRetrieved);
         Assert.Equal(7, _history.expRetrieved);
-        Assert.Equal(2, _history.floor);
+        Assert.Equal((2, 5), (_history.floor, _history.time));
         Assert.Equal(0, _progression.RunGold);
         Assert.Equal("+5", goldText.text);
         Assert.Equal("+7", expText.text);

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.Events;
 using Xunit;
 
 /// <summary>
@@ -9,33 +8,9 @@ using Xunit;
 /// </summary>
 public class EnemyTests : GameTest
 {
-    static void Set(object _target, string _field, object _value) => DungeonScenes.Set(_target, _field, _value);
+    static int Shots() => Object.FindObjectsOfType<AudioSource>().Sum(a => a.played.Count(c => c.name == "Sfx_Fire"));
 
-    static GameObject Child(GameObject _parent, string _name, bool _active = true)
-    {
-        var _child = new GameObject(_name);
-        _child.SetActive(_active);
-        _child.transform.SetParent(_parent.transform, false);
-        return _child;
-    }
-
-    // An enemy template as its prefab holds it: inactive, Stats, agent, capsule, model with
-    // animator and blob shadow.
-    static T Enemy<T>(float _hp, float _speed) where T : EnemyBase
-    {
-        var _root = new GameObject(typeof(T).Name) { tag = "Enemy", layer = LayerMask.NameToLayer("Enemy") };
-        _root.SetActive(false);
-        Set(_root.AddComponent<Stats>(), "maxHP", _hp);
-        var _capsule = _root.AddComponent<CapsuleCollider>();
-        _capsule.radius = 0.4f;
-        _capsule.center = new Vector3(0, 0.5f, 0);
-        _root.AddComponent<Rigidbody>().isKinematic = true;
-        _root.AddComponent<NavMeshAgent>().speed = _speed;
-        var _model = Child(_root, "Model");
-        _model.AddComponent<Animator>();
-        Child(_model, "Shadow").AddComponent<SpriteRenderer>();
-        return _root.AddComponent<T>();
-    }
+    static EnemyBase Enemy(string _name) => Resources.Load<EnemyBase>("Prefabs/Enemies/" + _name);
 
     // The player at the origin and a spawner at the point.
     static (Player, EnemySpawner) Arena(Vector3 _spawnAt)
@@ -59,7 +34,7 @@ public class EnemyTests : GameTest
     {
         var (_player, _spawner) = Arena(new Vector3(4, 0, 0));
         int _deaths = 0;
-        _spawner.SpawnEnemy(Resources.Load<EnemyBase>("Prefabs/Enemies/Skully"), () => _deaths++);
+        _spawner.SpawnEnemy(Enemy("Skully"), () => _deaths++);
         Assert.True(EngineHost.StepUntil(() => _player.Stats.MinHP < 3f, 1200));
         Assert.Equal(2f, _player.Stats.MinHP);
         var _skully = Object.FindObjectOfType<Enemy_Skully>();
@@ -79,20 +54,7 @@ public class EnemyTests : GameTest
     public void DemonSkullFiresItsPooledProjectileOnlyOnceItSeesThePlayer()
     {
         var (_player, _spawner) = Arena(new Vector3(9, 0, 0));
-        var _demon = Enemy<Enemy_DemonSkull>(4f, 1f);
-        var _shot = new GameObject("Fireball");
-        _shot.SetActive(false);
-        _shot.AddComponent<Rigidbody>().useGravity = false;
-        _shot.AddComponent<SphereCollider>().isTrigger = true;
-        var _projectile = _shot.AddComponent<Projectile>();
-        Set(_projectile, "onCollision", new UnityEvent());
-        Set(_projectile, "explosionSoundSource", _shot.AddComponent<AudioSource>());
-        Set(_projectile, "explosionSounds", new[] { new AudioClip { name = "Sfx_Explode" } });
-        var _pool = ScriptableObject.CreateInstance<ScriptablePoolContainer>();
-        Set(_pool, "prefab", _shot);
-        Set(_demon, "fireProjectilePool", _pool);
-        Set(_demon, "fireSound", new AudioClip { name = "Sfx_Fire" });
-        _spawner.SpawnEnemy(_demon, () => { });
+        _spawner.SpawnEnemy(Enemy("DemonSkull"), () => { });
 
         Assert.True(EngineHost.StepUntil(() => Object.FindObjectOfType<Projectile>() != null, 1200));
         var _live = Object.FindObjectOfType<Enemy_DemonSkull>();
@@ -104,7 +66,15 @@ public class EnemyTests : GameTest
 
         // Later shots reuse the pooled fireball once it has gone out.
         Assert.False(EngineHost.StepUntil(() => Object.FindObjectsOfType<Projectile>().Any(p => p != _first), 360));
-        Assert.True(Object.FindObjectsOfType<AudioSource>().Sum(a => a.played.Count(c => c.name == "Sfx_Fire")) >= 3);
+        Assert.True(Shots() >= 3);
+
+        // After the player's death it ends the shot under way and fires no more.
+        _player.Stats.SetInvulnerable(0f, false);
+        _player.Stats.Damage(100f, _player.transform.position, null);
+        EngineHost.StepSeconds(3f);
+        int _shots = Shots();
+        EngineHost.StepSeconds(6f);
+        Assert.Equal(_shots, Shots());
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -112,11 +82,7 @@ public class EnemyTests : GameTest
     public void EvilKnightStrikesThePlayerInFrontWithThreeGroundHits()
     {
         var (_player, _spawner) = Arena(new Vector3(5, 0, 3));
-        var _knight = Enemy<Enemy_EvilKnight>(4f, 2f);
-        Set(_knight, "attackDistance", 1.5f);
-        Set(_knight, "attackTime", 1f);
-        Set(_knight, "attackDamage", 1f);
-        _spawner.SpawnEnemy(_knight, () => { });
+        _spawner.SpawnEnemy(Enemy("EvilKnight"), () => { });
 
         Assert.True(EngineHost.StepUntil(() => _player.Stats.MinHP < 3f, 1200));
         EngineHost.StepSeconds(0.25f);
@@ -134,13 +100,7 @@ public class EnemyTests : GameTest
     public void BossJumpSlamsAndBelowHalfHPHidesBehindFourMinions()
     {
         var (_player, _spawner) = Arena(new Vector3(6, 0, 0));
-        var _boss = Enemy<Enemy_Boss_OneEye>(10f, 2f);
-        Child(_boss.gameObject, "Slam", false).AddComponent<DamageVolume>();
-        Set(_boss, "damageVolumeAir", Child(_boss.gameObject, "Air", false).AddComponent<DamageVolume>());
-        Set(_boss, "jumpSpeed", 6f);
-        Set(_boss, "baseSpeed", 2f);
-        Set(_boss, "spawnMinion", Resources.Load<EnemyBase>("Prefabs/Enemies/Skully"));
-        _spawner.SpawnEnemy(_boss, () => { });
+        _spawner.SpawnEnemy(Enemy("Boss_OneEye"), () => { });
 
         Assert.True(EngineHost.StepUntil(() => _player.Stats.MinHP < 3f, 1200));
         var _live = Object.FindObjectOfType<Enemy_Boss_OneEye>();
@@ -164,6 +124,22 @@ public class EnemyTests : GameTest
         Assert.False(_stats.IsInvulnerable);
         Hit(_live.transform.position, 1f, _player);
         Assert.Equal(3f, _stats.MinHP);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void ShippedEnemiesDropCoinsAndOrbsByChanceWhenTheyDie()
+    {
+        var (_player, _) = Arena(Vector3.zero);
+        var _enemies = new[] { "Skully", "DemonSkull", "EvilKnight", "Boss_OneEye" }
+            .SelectMany(n => Enumerable.Range(0, 20).Select(i => Object.Instantiate(Enemy(n), new Vector3(i, 0, 30), Quaternion.identity))).ToList();
+        EngineHost.Step();
+        foreach (EnemyBase _enemy in _enemies) _enemy.GetComponent<Stats>().Damage(100f, _enemy.transform.position, _player.gameObject);
+        EngineHost.StepSeconds(0.5f);
+        // Some of the 80 drop coins, fewer drop orbs, and some drop nothing.
+        int _coins = Object.FindObjectsOfType<Coin>().Length, _orbs = Object.FindObjectsOfType<ExperienceOrb>().Length;
+        Assert.InRange(_orbs, 1, _coins - 1);
+        Assert.InRange(_coins + _orbs, 1, 159);
         Assert.Empty(EngineHost.Exceptions);
     }
 }

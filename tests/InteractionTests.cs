@@ -129,8 +129,7 @@ public class InteractionTests : GameTest
         UI_DestructionScreen _screen = UI_DestructionScreen.Instance;
         Assert.Same(_screen, UI_DestructionScreen.Instance);
         var _listener = new Listener();
-        Button[] _buttons = _screen.GetComponentsInChildren<Button>(true);
-        Assert.Equal(2, _buttons.Length);
+        Button[] _buttons = { _screen.transform.Find("Panel/ButtonYes").GetComponent<Button>(), _screen.transform.Find("Panel/ButtonNo").GetComponent<Button>() };
         foreach (Button _button in _buttons)
         {
             _screen.Configure("Break the pot?", _listener);
@@ -139,7 +138,7 @@ public class InteractionTests : GameTest
             _button.onClick.Invoke();
             Assert.False(_screen.gameObject.activeSelf);
         }
-        Assert.Equal(new[] { "Accept", "Decline" }, _listener.calls.OrderBy(c => c));
+        Assert.Equal(new[] { "Accept", "Decline" }, _listener.calls);
 
         // The player's screen fade: Display ends opaque and shown, Fade ends clear and hidden.
         ScreenFadeManager _fade = ScreenFadeManager.Instance;

@@ -75,8 +75,9 @@ public class InventoryTests : GameTest
     {
         Player _player = Floor("INV12345", 0);
         var _progression = Module<Module_PlayerProgression>();
-        _progression.AddUpgrade(new UpgradeInfo { index = 1, level = 2 });
+        // An unknown upgrade saved before a known one.
         _progression.AddUpgrade(new UpgradeInfo { index = 99, level = 1 });
+        _progression.AddUpgrade(new UpgradeInfo { index = 1, level = 2 });
 
         Drop<Coin>(_player, "Prefabs/Coin");
         Drop<Key>(_player, "Prefabs/Key");
@@ -93,13 +94,7 @@ public class InventoryTests : GameTest
         Assert.Equal((3f, false), (_player.Stats.MinHP, _heart.Lootable));
 
         // The experience orb flies into the player and is taken; the experience itself comes with the kill.
-        var _orb = new GameObject("Orb");
-        _orb.SetActive(false);
-        _orb.transform.position = _player.transform.position + Vector3.forward * 3f;
-        _orb.AddComponent<SphereCollider>().radius = 0.2f;
-        _orb.AddComponent<Rigidbody>();
-        _orb.AddComponent<ExperienceOrb>();
-        _orb.SetActive(true);
+        var _orb = Object.Instantiate(Resources.Load<GameObject>("Prefabs/ExperienceOrb"), _player.transform.position + Vector3.forward * 3f, Quaternion.identity);
         var _kill = new GameObject("Killed").AddComponent<DamageEffect_GivePlayerExp>();
         DungeonScenes.Set(_kill, "amount", 5);
         _kill.OnDeath();
@@ -113,6 +108,7 @@ public class InventoryTests : GameTest
         Assert.Equal((4f, 4f), (_player.Stats.MinHP, _player.Stats.MaxHP));
         Assert.Equal(2, Find(_player, "Counters/PowerupIcons").childCount);
         Assert.Equal("Heart Container", Text(_player, "Counters/PowerupText"));
+        Assert.Equal("Shader_Hit", _player.transform.Find("LootFlash").GetComponent<Renderer>().sharedMaterial.shader.name);
 
         // Next floor: the run's counters come back, the powerup and the upgrade (2 levels) re-apply,
         // the unknown upgrade leaves the save.

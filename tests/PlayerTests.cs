@@ -145,10 +145,14 @@ public class PlayerTests : GameTest
     [Fact]
     public void AttackAimsHitsChainsLightningShowsNumbersAndShakes()
     {
-        // The run's weapon is the Storm Blade (lightning); every sword hit is critical (6-10).
+        // The run's weapon is the Storm Blade (lightning); every sword hit is critical (9-15).
         Module<Module_PlayerProgression>().OnEquipWeapon(Resources.Load<Weapon_Data>("Data/Weapons/Weapon_StormBlade"));
         Player _player = Spawn();
         Assert.Equal("Storm Blade", _player.WeaponData.Name);
+        // With the shipped Config every critical roll is told from every normal one.
+        Resources_Config _config = AppBase.Config;
+        Assert.All(Enumerable.Range(_config.playerDamage.x, _config.playerDamage.y - _config.playerDamage.x + 1),
+            d => Assert.True(!_player.Stats.IsDamageCritical(d) && _player.Stats.IsDamageCritical(d * _config.playerCritDamage)));
         _player.Stats.ModifyStatValue(EPlayerStat.AttackDamage, 1f);
         _player.Stats.ModifyStatValue(EPlayerStat.CritChance, 1f);
         Stats _first = Skully(new Vector3(0.7f, 0f, 0f));
@@ -163,19 +167,20 @@ public class PlayerTests : GameTest
         Assert.True(EngineHost.StepUntil(() => _first.IsDamaged, 30));
 
         // Sword plus a 2-3 lightning tick; the tick chains to the second enemy with a second beam.
-        Assert.InRange(36f - _first.MinHP, 8f, 13f);
+        Assert.InRange(36f - _first.MinHP, 11f, 18f);
         Assert.InRange(36f - _second.MinHP, 2f, 3f);
         Assert.Equal(2, Object.FindObjectsOfType<Beam>().Length);
         Assert.Equal("Sfx_OnHit_1", Source("playerSource").played.Last().name);
         Assert.Equal(200, HitCamera(_player).m_Priority);
         Assert.Equal(0f, _player.GetComponentInChildren<CinemachineBrain>().m_DefaultBlend.m_Time);
 
-        // Numbers: the sword's bounces, the lightning's ("4") do not.
+        // Numbers: the sword's bounces, the lightning's (the tick dealt) do not.
+        string _tick = (36f - _second.MinHP).ToString();
         EngineHost.StepSeconds(0.1f);
         var _texts = Child(_player, "HUD/Gameplay/DamageNumbers").GetComponentsInChildren<UnityEngine.UI.Text>().Where(t => t.gameObject.activeSelf).ToList();
         Assert.Equal(3, _texts.Count);
-        Assert.Equal(new[] { "4", "4" }, _texts.Where(t => t.transform.localScale.x == 1f).Select(t => t.text));
-        Assert.InRange(float.Parse(_texts.Single(t => t.transform.localScale.x > 1f).text), 6f, 10f);
+        Assert.Equal(new[] { _tick, _tick }, _texts.Where(t => t.transform.localScale.x == 1f).Select(t => t.text));
+        Assert.InRange(float.Parse(_texts.Single(t => t.transform.localScale.x > 1f).text), 9f, 15f);
 
         // Three ticks in all; the sword hides; the beams go back to their pool.
         EngineHost.StepSeconds(2f);

@@ -191,7 +191,7 @@ public class ProgressionTests : GameTest
         Assert.True(_canvas.gameObject.activeSelf);
         Assert.False(_player.PlayerLight.enabled);
         Assert.Equal("( 1 / 2 )", Text(_canvas, "skinCountText"));
-        Assert.Equal("Masked Hero", Text(_canvas, "skinNameText"));
+        Assert.Equal("Hero", Text(_canvas, "skinNameText"));
         Assert.False(Button(_canvas, "selectionButton").gameObject.activeSelf);
 
         Click(Button(_canvas, "buttonRight"));

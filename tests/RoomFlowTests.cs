@@ -219,7 +219,7 @@ public class RoomFlowTests : GameTest
             _spikes = Add<Trap_Spikes>(_trap, "spikes", _model.gameObject, "damageVolume", _volume.GetComponent<DamageVolume>(),
                 "speed", Mathf.PI, "animationCurve", Linear(), "damageEnableTime", new Vector2(0.6f, 0.9f));
             var _blade = Trigger(Put<Transform>(_traps, new Vector3(2, 0, 2)));
-            _scythe = Add<Trap_Scythe>(_blade, "shadow", Put<SpriteRenderer>(_blade),
+            _scythe = Add<Trap_Scythe>(_blade, "shadow", Put<SpriteRenderer>(_blade, new Vector3(0, 0.1f, 0.5f)),
                 "swingBounds", new Vector2(-60, 60), "swingCurve", Linear(), "speedRange", new Vector2(2, 2));
             DungeonScenes.Set(_traps, "traps", new TrapBase[] { _spikes, _scythe });
         });
@@ -229,6 +229,8 @@ public class RoomFlowTests : GameTest
 
         MoveTo(Outside(_room.doors.Left, 0.3f), 40);
         Assert.True(_spikes.gameObject.activeSelf && _spikes.enabled && _scythe.enabled && _scythe.GetComponent<Collider>().isTrigger);
+        // The swinging shadow keeps its start height and depth.
+        Assert.Equal((0.1f, 0.5f), (_scythe.transform.GetChild(0).localPosition.y, _scythe.transform.GetChild(0).localPosition.z));
 
         // On the spikes: the volume is up only inside (0.6, 0.9) of the sine, and only then hurts.
         MoveTo(_spikes.transform.position, 1);
