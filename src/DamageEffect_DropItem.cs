@@ -117,13 +117,14 @@ public class DamageEffect_DropItem : MonoBehaviour, IDamageable
 
     IEnumerator DropCoroutine()
     {
-        for(int i = 0; i < UnityEngine.Random.Range(droppableObjects[dropID].dropAmount.x, droppableObjects[dropID].dropAmount.y); i++)
+        float amount = UnityEngine.Random.Range(droppableObjects[dropID].dropAmount.x, droppableObjects[dropID].dropAmount.y);
+        for(int i = 0; i < amount; i++)
         {
             if(droppableObjects[dropID].usePool)
             {
                 GameObject instance = droppableObjects[dropID].pool.Retrieve(transform.position, transform.rotation);
                 // Pooled drops are reset upright after retrieval.
-                instance.transform.rotation = new Quaternion();
+                instance.transform.rotation = Quaternion.identity;
             }
             else
             {

@@ -31,7 +31,7 @@ public class DamageFeedback_DeathParticle : AppBase, IDamageable
         {   
             // Each instance sits at the collider point nearest a random spot within 5 units of
             // this object.
-            ParticleSystem instance = Instantiate(particlePrefab, entityCollider.ClosestPoint(transform.position + UnityEngine.Random.insideUnitSphere * 5), new Quaternion());
+            ParticleSystem instance = Instantiate(particlePrefab, entityCollider.ClosestPoint(transform.position + UnityEngine.Random.insideUnitSphere * 5), Quaternion.identity);
             instance.transform.SetParent(transform);
             particleInstances.Add(instance);
         }
@@ -50,9 +50,9 @@ public class DamageFeedback_DeathParticle : AppBase, IDamageable
 
     IEnumerator OnDeathCoroutine()
     {
-        // Fires loops times, 0.01 to 0.05 seconds apart. The same instance may be picked more than
-        // once.
-        for(int i = 0;  i < loops; i++)
+        // Fires loops times, 0.01 to 0.05 seconds apart, or never when no instance was made. The
+        // same instance may be picked more than once.
+        for(int i = 0;  i < loops && particleInstances.Count > 0; i++)
         {
             yield return new WaitForSeconds(UnityEngine.Random.Range(0.01f, 0.05f));
             particleInstances[UnityEngine.Random.Range(0, particleInstances.Count)].Play();

@@ -60,6 +60,6 @@ public class DamageFeedback_HitFlash : AppBase, IDamageable
 
     public void OnDeath()
     {
-        renderer.material.shader = Assets.diffuseShader;
+        startMaterial.shader = Assets.diffuseShader;
     }
 }

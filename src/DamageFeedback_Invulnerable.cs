@@ -48,7 +48,7 @@ public class DamageFeedback_Invulnerable : AppBase, IInvulnerable
     {
         // Waits until the renderer shows the start material again, for example after another
         // effect swapped it out, then waits 0.2 s more.
-        yield return new WaitUntil(() => entityRenderer.material == startMaterial);
+        yield return new WaitUntil(() => entityRenderer.sharedMaterial == startMaterial);
         yield return new WaitForSeconds(0.2f);
         entityRenderer.material = invisMaterial;
     }

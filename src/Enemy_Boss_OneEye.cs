@@ -194,7 +194,7 @@ public class Enemy_Boss_OneEye : EnemyBase, IDamageable
 		{
 			// Counted before SpawnEnemy so an immediate callback cannot leave the count wrong.
 			spawnedEnemies++;
-			EnemySpawner spawner = Instantiate(Assets.prefabEnemySpawner, transform.position, new Quaternion());
+			EnemySpawner spawner = Instantiate(Assets.prefabEnemySpawner, transform.position, Quaternion.identity);
 			spawner.SpawnEnemy(spawnMinion, () => 
 			{
 				spawnedEnemies--;

@@ -15,7 +15,7 @@ public class GameplayDebugTools : AppBase
 		// Spawn a damage volume
 		if (Input.GetKeyDown(KeyCode.Alpha1))
 		{
-			DamageVolume damageVolume = Instantiate(Assets.prefabDamageVolume, transform.root.position, new Quaternion());
+			DamageVolume damageVolume = Instantiate(Assets.prefabDamageVolume, transform.root.position, Quaternion.identity);
 			// Damages anything tagged "Enemy", with this object as the cause.
 			damageVolume.Configure(999, 1f, 0.1f, 25.45f, "Enemy", gameObject);
 		}
@@ -30,6 +30,7 @@ public class GameplayDebugTools : AppBase
 				if (hitColliders[i].gameObject.tag == "Room")
 				{
 					Room room = hitColliders[i].GetComponent<Room>();
+					if (room == null) { continue; }
 					// Init runs with a fresh unseeded Random before the enter event, so each
 					// trigger gives a non-reproducible result.
 					room.Init(new System.Random());

@@ -83,7 +83,7 @@ public struct IntVector2
 
     public int Length()
     {
-        return Mathf.Abs(x + y);
+        return Mathf.Abs(x) + Mathf.Abs(y);
     }
 
     public void RemoveDiagonal(bool _removeX)

@@ -51,15 +51,12 @@ public abstract class ItemBase : AppBase
         collider = GetComponent<Collider>();
 
         // The item starts upright whatever rotation it was spawned with.
-        transform.rotation = new Quaternion();
+        transform.rotation = Quaternion.identity;
 
         if(animator != null)
         {
             baseScale = animator.transform.localScale;
         }
-
-        // Lets the item fall and settle under physics, then freezes it once the body sleeps.
-        StartCoroutine(DisableGravity());   
     }
 
     void OnEnable()
@@ -76,6 +73,8 @@ public abstract class ItemBase : AppBase
 
         rigidBody.isKinematic = false;
         collider.enabled = true;
+        // Lets the item fall and settle under physics, then freezes it once the body sleeps.
+        StartCoroutine(DisableGravity());
 
         if(shadowRenderer != null)
         {

@@ -117,7 +117,7 @@ public class LevelDataGenerator : AppBase
     /// </summary>
     IntVector2 GetRandomPosition()
     {
-        IntVector2 temp = new IntVector2(rnd.Next(0, gridSize.y - 1), rnd.Next(0, gridSize.x - 1));
+        IntVector2 temp = new IntVector2(rnd.Next(0, gridSize.x - 1), rnd.Next(0, gridSize.y - 1));
         return temp;
     }
 
@@ -208,10 +208,10 @@ public class LevelDataGenerator : AppBase
                 int _targetSpecials = rnd.Next(specialRooms[i].minSegments, specialRooms[i].maxSegments + 1);
                 // From here on, maxSegments holds the remaining count for this type.
                 specialRooms[i].maxSegments = _targetSpecials;
-                if (specialRooms[i].maxSegments == 0)
-                {
-                    specialRooms.Remove(specialRooms[i--]);
-                }
+            }
+            if (specialRooms[i].maxSegments == 0)
+            {
+                specialRooms.Remove(specialRooms[i--]);
             }
         }
 
@@ -232,7 +232,7 @@ public class LevelDataGenerator : AppBase
                     {
                         RoomType _targetType = RoomType.Empty;
 
-                        if (IsValidLocation(new IntVector2(i + x, j + y)) && (x+y) != 0)
+                        if (IsValidLocation(new IntVector2(j + y, i + x)) && (x != 0 || y != 0))
                         {
                             _targetType = rooms[i + x, j + y].roomType;
                         }
@@ -400,7 +400,7 @@ public class LevelDataGenerator : AppBase
                             continue;
                         }
 
-                        if (!IsValidLocation(new IntVector2(i + x, j + y)))
+                        if (!IsValidLocation(new IntVector2(j + y, i + x)))
                         {
                             continue;
                         }

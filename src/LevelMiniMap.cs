@@ -49,7 +49,7 @@ public class LevelMiniMap : AppBase, IReactToRoom, IRecieveLevelData
 
     public void OnDataGenerated(RoomData[,] _roomData, System.Random _rnd, string _seed, IntVector2 _startLocation)
     {
-        gridSize = new IntVector2(_roomData.GetLength(0), _roomData.GetLength(1));
+        gridSize = new IntVector2(_roomData.GetLength(1), _roomData.GetLength(0));
         exploredRooms = new bool[gridSize.y, gridSize.x];
         gridRect = gridLayout.GetComponent<RectTransform>();
         // Sizes the grid rect to fit every cell, so anchoring it can centre any one cell.

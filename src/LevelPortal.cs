@@ -11,9 +11,12 @@ public class LevelPortal : AppBase
 {
     [SerializeField] private bool isHubPortal;
     [SerializeField] private AudioClip fallSound;
+    private Coroutine teleport;
     public void OnTeleport(Player _player)
     {
-        StartCoroutine(TeleportCoroutine());
+        // One teleport per portal, however often the player touches it during the fade.
+        if (teleport == null)
+            teleport = StartCoroutine(TeleportCoroutine());
     }
 
     private IEnumerator TeleportCoroutine()

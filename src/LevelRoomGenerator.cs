@@ -85,13 +85,18 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
         getSlider.value = 0;
         getSlider.minValue = 0;
         getSlider.maxValue = 100;
-        // Counts every scene load finished from here on. This drives both the slider and the wait
-        // below.
-        SceneManager.sceneLoaded += (Scene s, LoadSceneMode s2) =>
+        // Counts every room scene loaded until all rooms are in; other scenes do not count. This
+        // drives both the slider and the wait below.
+        void countLoadedRoom(Scene s, LoadSceneMode s2)
         {
+            if (!s.GetRootGameObjects().Any(o => o.CompareTag("Room")))
+            {
+                return;
+            }
             totalLoadedRooms++;
             getSlider.value = totalLoadedRooms;
-        };
+        }
+        SceneManager.sceneLoaded += countLoadedRoom;
 
         yield return Ninja.JumpBack;
 
@@ -130,6 +135,7 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
 
         // Door linking needs every Room in place, so it waits for all loads.
         yield return new WaitUntil(() => totalLoadedRooms == totalRoomCount);
+        SceneManager.sceneLoaded -= countLoadedRoom;
 
         for (int i = 0; i < roomData.GetLength(1); i++)
         {
@@ -149,16 +155,16 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
                         switch (k)
                         {
                             case 0:
-                                LinkDoors(k, new IntVector2(i, j - 1), _tempDoors[k]);
-                                break;
-                            case 1:
                                 LinkDoors(k, new IntVector2(i - 1, j), _tempDoors[k]);
                                 break;
+                            case 1:
+                                LinkDoors(k, new IntVector2(i, j - 1), _tempDoors[k]);
+                                break;
                             case 2:
-                                LinkDoors(k, new IntVector2(i, j + 1), _tempDoors[k]);
+                                LinkDoors(k, new IntVector2(i + 1, j), _tempDoors[k]);
                                 break;
                             case 3:
-                                LinkDoors(k, new IntVector2(i + 1, j), _tempDoors[k]);
+                                LinkDoors(k, new IntVector2(i, j + 1), _tempDoors[k]);
                                 break;
                         }
                     }
@@ -320,7 +326,7 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
 
     bool IsLocationValid(IntVector2 _location)
     {
-        return (_location.y < roomData.GetLength(1) && _location.x < roomData.GetLength(0) && _location.x >= 0 && _location.y >= 0);
+        return (_location.y < roomData.GetLength(0) && _location.x < roomData.GetLength(1) && _location.x >= 0 && _location.y >= 0);
     }
 
     IEnumerator LoadRoom(IntVector2 _location, IntVector2 _offset, RoomData _roomData)
@@ -346,7 +352,7 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
 
                 (Room _room) =>
                 {
-                    allRooms[_location.y, _location.x] = _room;
+                    allRooms[_location.x, _location.y] = _room;
                     _room.gridY = _location.y;
                     _room.gridX = _location.x;
 

@@ -14,7 +14,7 @@ public class LootSpawnPoint : AppBase, IReactToRoom
         // Range(0,100) gives values 0 to 99.
         if (_event == ERoomEvent.CombatEnd && UnityEngine.Random.Range(0,100) < 20)
         {
-            Instantiate(Assets.GetRandomPrefab(), transform.position, new Quaternion());
+            Instantiate(Assets.GetRandomPrefab(), transform.position, Quaternion.identity);
         }
     }
 }

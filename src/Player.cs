@@ -327,7 +327,7 @@ public class Player : AppBase, IDamageable, IDamageCallback
         // ignored.
         if (Time.timeScale != 0)
         {
-            if (!isDefending)
+            if (!isDefending && isAlive)
             {
                 if (playerInput.GetButtonDown("Roll"))
                 {
@@ -353,7 +353,7 @@ public class Player : AppBase, IDamageable, IDamageCallback
             // ContinuusAttacks lets a held button repeat attacks. Only a fresh press can interact,
             // so holding the button never retriggers an interactable.
             bool canPress = playerInput.GetButtonDown("Attack");
-            if (!isAttacking)
+            if (!isAttacking && isAlive)
             {
                 if (canPress || (weaponData.ContinuusAttacks && playerInput.GetButton("Attack")))
                 {
@@ -526,9 +526,8 @@ public class Player : AppBase, IDamageable, IDamageCallback
 
     private IEnumerator PushCoroutine(Vector3 _direction)
     {
-        // The y component is replaced with the absolute height and is also moved each frame, so
-        // pushes include a vertical part unless the player is at height 0.
-        _direction.y = transform.position.y;
+        // Pushes are horizontal.
+        _direction.y = 0;
         isControllable = false;
 
         Animator.PlayInFixedTime("Hit");
@@ -676,11 +675,10 @@ public class Player : AppBase, IDamageable, IDamageCallback
         _position.y = transform.position.y;
         transform.LookAt(_position);
         var walkTween = transform.DOMove(_position, 0.5f);
-        // IsPlaying is normally already true right after DOMove, so this loop usually exits at
-        // once and the walk speed stays at 0.75.
-        while (!walkTween.IsPlaying())
+        // The walk speed eases down to 0 as the walk ends.
+        while (walkTween.IsPlaying())
         {
-            Animator.SetFloat("MovementSpeed", walkTween.ElapsedPercentage(true) - 1f);
+            Animator.SetFloat("MovementSpeed", 1f - walkTween.ElapsedPercentage(true));
             yield return null;
         }
 

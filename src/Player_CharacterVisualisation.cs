@@ -97,7 +97,7 @@ public class Player_CharacterVisualisation : AppBase
         loadedSkin.name = _Data.GetIndex().ToString();
         // Rotation is set in world space to identity, so the skin ignores this object's rotation
         // at creation.
-        loadedSkin.transform.rotation = new Quaternion();
+        loadedSkin.transform.rotation = Quaternion.identity;
         loadedSkin.transform.localPosition = new Vector3();
         if (cachedSkins == null)
         {

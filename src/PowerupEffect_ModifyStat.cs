@@ -1,6 +1,6 @@
 using UnityEngine;
 
-[CreateAssetMenu(fileName = "Increase Health", menuName = "Masked/Powerup Effects/Increase Health")]
+[CreateAssetMenu(fileName = "Modify Stat", menuName = "Masked/Powerup Effects/Modify Stat")]
 public class PowerupEffect_ModifyStat : EntityEffect
 {
 	[SerializeField]

@@ -38,10 +38,10 @@ public class Projectile : DamageVolume
             // Random.Range with int bounds excludes the maximum, so any index in the array can be
             // picked.
             explosionSoundSource.clip = explosionSounds[Random.Range(0, explosionSounds.Length)];
-
-            // Projectiles that never hit anything are deactivated after seven seconds.
-            StartCoroutine(DisableAfterTime(7));
         }
+
+        // Projectiles that never hit anything are deactivated after seven seconds.
+        StartCoroutine(DisableAfterTime(7));
     }
 
     public override void OnDamageRequested(Stats _stats)

@@ -86,7 +86,7 @@ public class PurchaseItem : MonoBehaviour, IReactToRoom
         {
             // Item choice uses the room's seeded generator, so a given seed gives the same shop
             // contents.
-            spawnedItem = Instantiate(spawnableItems[rnd.Next(0, spawnableItems.Length)], transform.position, new Quaternion());
+            spawnedItem = Instantiate(spawnableItems[rnd.Next(0, spawnableItems.Length)], transform.position, Quaternion.identity);
             spawnedItem.gameObject.SetActive(false);
 
             spawnedItem.SetPurchaseable(true);

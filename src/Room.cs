@@ -204,7 +204,7 @@ public class Room : AppBase
             GenerateNavMesh();
         }
 
-        if (roomType == RoomType.Boss)
+        else if (roomType == RoomType.Boss)
         {
             GenerateNavMesh();
         }

@@ -25,7 +25,7 @@ public class StatEffect_LightningDot : StatEffect
 			_stats.Damage(damage, _stats.transform.position, _cause);
 			_callback.OnDamageDone(_stats, new DamageInfo(_stats.MinHP, _stats.MaxHP, _stats.transform.position, _stats.transform.position, "Player", damage), false);	
 
-			Beam getBeam = lightningBeamContainer.Retrieve(new Vector3(), new Quaternion()).GetComponent<Beam>();
+			Beam getBeam = lightningBeamContainer.Retrieve(new Vector3(), Quaternion.identity).GetComponent<Beam>();
 			Vector3 pos = _stats.transform.position + Vector3.up * 0.45f;
 			// Equal start and end points draw the beam on the target itself.
 			getBeam.DrawBeam(0.35f, pos, pos);
@@ -37,10 +37,10 @@ public class StatEffect_LightningDot : StatEffect
 				if(raycastHits[i].transform.CompareTag("Enemy") && raycastHits[i].transform != _stats.transform)
 				{
 					Stats getTargetStats = raycastHits[i].transform.gameObject.GetComponent<Stats>();
-					getTargetStats.Damage(damage, raycastHits[i].transform.position, raycastHits[i].transform.gameObject);
+					getTargetStats.Damage(damage, raycastHits[i].transform.position, _cause);
 					_callback.OnDamageDone(getTargetStats, new DamageInfo(_stats.MinHP, _stats.MaxHP, raycastHits[i].transform.position, _stats.transform.position, "Player", damage), false);	
 
-					getBeam = lightningBeamContainer.Retrieve(new Vector3(), new Quaternion()).GetComponent<Beam>();
+					getBeam = lightningBeamContainer.Retrieve(new Vector3(), Quaternion.identity).GetComponent<Beam>();
 					Vector3 startPostion = _stats.transform.position + Vector3.up * 0.45f;
 					Vector3 endPosition = raycastHits[i].transform.position + Vector3.up * 0.45f;
 					getBeam.DrawBeam(0.35f, startPostion, endPosition);

@@ -71,6 +71,10 @@ public class Trap_Scythe : TrapBase
             // The trigger collider deals damage; turning isTrigger off makes the blade solid and
             // harmless.
             damageCollider.isTrigger = true;
+            // Cancels a stop still under way and restores the full swing.
+            StopAllCoroutines();
+            timeMultiplier = 1;
+            center = 0;
             enabled = true;
             return;
         }

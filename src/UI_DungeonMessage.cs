@@ -52,6 +52,7 @@ public class UI_DungeonMessage : AppBase
         text.color = new Color(1,1,1,0);
         
         //Fade in
+        image.enabled = true;
         var tweener = image.DOFade(0.02f, .2f);
 
         yield return new WaitUntil(() => !tweener.IsPlaying());
@@ -61,10 +62,12 @@ public class UI_DungeonMessage : AppBase
         yield return new WaitForSeconds(1.5f);
         
         text.DOFade(0, .45f);
+        image.DOFade(0, .45f);
         
         yield return new WaitForSeconds(.5f);
         
         text.enabled = false;
+        image.enabled = false;
 
 
     }

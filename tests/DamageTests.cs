@@ -61,6 +61,12 @@ public class DamageTests : GameTest
         Add<DamageFeedback_Invulnerable>(_root, ("entityRenderer", _renderer));
         Add<DamageFeedback_HitParticle>(_root, ("particlePrefab", _particle));
         Add<DamageFeedback_DeathParticle>(_root, ("particlePrefab", _particle), ("particles", 3f), ("loops", 4));
+        // Logged at wake for its zero particle count; its loops must not fail at death.
+        Add<DamageFeedback_DeathParticle>(Child(_root, "Sparks"), ("particlePrefab", _particle), ("loops", 2));
+        // A look of its own that still shows the shared material when invulnerability starts.
+        var _glow = Child(_root, "Glow").AddComponent<MeshRenderer>();
+        _glow.sharedMaterial = new Material { name = "Mat_Glow" };
+        Add<DamageFeedback_Invulnerable>(_glow.gameObject, ("entityRenderer", _glow));
         Add<DamageFeedback_PlaySound>(_root, ("hitSounds", _sounds), ("deathSounds", _sounds));
         Add<DamageFeedback_ScaleOnhit>(_root);
         Add<DamageEffect_DropItem>(_root, ("droppableObjects", new[] { _drop }));
@@ -114,8 +120,11 @@ public class DamageTests : GameTest
         _target.SetInvulnerable(0.5f, true);
         EngineHost.StepSeconds(0.3f);
         Assert.Equal("Shader_Invisible", _model.sharedMaterial.shader.name);
+        MeshRenderer _glow = _target.transform.Find("Glow").GetComponent<MeshRenderer>();
+        Assert.Equal("Shader_Invisible", _glow.sharedMaterial.shader.name);
         EngineHost.StepSeconds(0.3f);
         Assert.Null(_model.sharedMaterial.shader);
+        Assert.Equal("Mat_Glow", _glow.sharedMaterial.name);
         _target.Heal(0.5f);
         EngineHost.StepSeconds(2.5f);
         Assert.Equal(3.5f, _bossSlider.value);

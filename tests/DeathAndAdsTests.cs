@@ -90,6 +90,14 @@ public class DeathAndAdsTests : GameTest
         Assert.Equal(200, _deathCamera.GetComponent<CinemachineVirtualCamera>().m_Priority);
         Assert.True(CameraManager.Instance.unityCamera.GetComponent<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>().enabled);
         Assert.False(_hud.interactable);
+        // The dead player neither attacks nor rolls.
+        foreach (string _button in new[] { "Attack", "Roll" })
+        {
+            EngineHost.SetButton(_button, true);
+            EngineHost.Step();
+            EngineHost.SetButton(_button, false);
+            Assert.Equal("Death", _player.Animator.lastState);
+        }
 
         EngineHost.StepSeconds(1.1f);
         Assert.Equal(0f, _hud.alpha);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -53,6 +54,48 @@ public class FloorBuildingTests : GameTest
         object _owner = _field == "roomDataRecievers" ? _generator.GetComponent<LevelDataGenerator>() : _room;
         DungeonScenes.Set(_owner, _field, Field<GameObject[]>(_owner, _field).Append(_recorder.gameObject).ToArray());
         return _recorder;
+    }
+
+    /// <summary>
+    /// Every room cell has its room at allRooms[x, y], placed and turned to its doors, each door
+    /// warping to the neighbour's facing door. Counts the rooms; notes a 2-door room that turned.
+    /// </summary>
+    static int CheckRooms(ref bool _turned)
+    {
+        var _generator = UnityEngine.Object.FindObjectOfType<LevelRoomGenerator>();
+        RoomData[,] _data = _generator.roomData;
+        RoomData _start = _data.Cast<RoomData>().Single(r => r.roomType == RoomType.Start);
+        foreach (RoomData _cell in _data)
+        {
+            Room _room = _generator.allRooms[_cell.location.x, _cell.location.y];
+            if (_cell.roomType == RoomType.Empty)
+            {
+                Assert.Null(_room);
+                continue;
+            }
+            Assert.Equal(_cell.roomType, _room.roomType);
+            Assert.Equal((_cell.location.x, _cell.location.y), (_room.gridX, _room.gridY));
+            Assert.Equal((_cell.location - _start.location).ToVector3() * DungeonScenes.RoomSize, _room.transform.position);
+            // Generation hid every room's geometry; the player stands in the start room, which shows it again.
+            Assert.Equal(_cell.roomType == RoomType.Start, _room.transform.GetChild(0).gameObject.activeSelf);
+            for (int k = 0; k < 4; k++)
+            {
+                Door _door = _room.doors.GetDoor(k);
+                if (!_cell.doors[k])
+                {
+                    Assert.True(_door == null || !_door.transform.Find("DoorMesh").gameObject.activeSelf && _door.transform.Find("Wall").gameObject.activeSelf);
+                    continue;
+                }
+                // The door sits on the side of its grid direction and warps to the neighbour's facing door.
+                Assert.True(Vector3.Distance((_door.transform.position - _room.transform.position).normalized, DungeonScenes.DoorDirections[k]) < 0.01f, _cell.roomType + " door " + k);
+                Assert.True(_door.transform.Find("DoorMesh").gameObject.activeSelf);
+                IntVector2 _next = _cell.location + steps[k];
+                Door _facing = _generator.allRooms[_next.x, _next.y].doors.GetDoor((k + 2) % 4);
+                Assert.Same(_facing.center, Field<Transform>(_door.GetComponentInChildren<TeleportVolume>(true), "targetPosition"));
+            }
+            _turned |= _room.doors.GetDoorArray().Count(d => d != null) == 2 && _room.transform.rotation != Quaternion.identity;
+        }
+        return _data.Cast<RoomData>().Count(r => r.roomType != RoomType.Empty);
     }
 
     [Fact]
@@ -123,50 +166,56 @@ public class FloorBuildingTests : GameTest
             Assert.True(_player != null, string.Join("\n", EngineHost.Exceptions));
             Assert.Equal("Player(Clone)", _player.name);
 
-            var _generator = UnityEngine.Object.FindObjectOfType<LevelRoomGenerator>();
-            RoomData[,] _data = _generator.roomData;
-            RoomData _start = _data.Cast<RoomData>().Single(r => r.roomType == RoomType.Start);
-            int _count = _data.Cast<RoomData>().Count(r => r.roomType != RoomType.Empty);
-            foreach (RoomData _cell in _data)
-            {
-                Room _room = _generator.allRooms[_cell.location.y, _cell.location.x];
-                if (_cell.roomType == RoomType.Empty)
-                {
-                    Assert.Null(_room);
-                    continue;
-                }
-                Assert.Equal(_cell.roomType, _room.roomType);
-                Assert.Equal((_cell.location.x, _cell.location.y), (_room.gridX, _room.gridY));
-                Assert.Equal((_cell.location - _start.location).ToVector3() * DungeonScenes.RoomSize, _room.transform.position);
-                // Generation hid every room's geometry; the player stands in the start room, which shows it again.
-                Assert.Equal(_cell.roomType == RoomType.Start, _room.transform.GetChild(0).gameObject.activeSelf);
-                for (int k = 0; k < 4; k++)
-                {
-                    Door _door = _room.doors.GetDoor(k);
-                    if (!_cell.doors[k])
-                    {
-                        Assert.True(_door == null || !_door.transform.Find("DoorMesh").gameObject.activeSelf && _door.transform.Find("Wall").gameObject.activeSelf);
-                        continue;
-                    }
-                    // The door sits on the side of its grid direction and warps to the neighbour's facing door.
-                    Assert.True(Vector3.Distance((_door.transform.position - _room.transform.position).normalized, DungeonScenes.DoorDirections[k]) < 0.01f, _cell.roomType + " door " + k);
-                    Assert.True(_door.transform.Find("DoorMesh").gameObject.activeSelf);
-                    IntVector2 _next = _cell.location + steps[k];
-                    Door _facing = _generator.allRooms[_next.y, _next.x].doors.GetDoor((k + 2) % 4);
-                    Assert.Same(_facing.center, Field<Transform>(_door.GetComponentInChildren<TeleportVolume>(true), "targetPosition"));
-                }
-                _turned |= _room.doors.GetDoorArray().Count(d => d != null) == 2 && _room.transform.rotation != Quaternion.identity;
-            }
+            int _count = CheckRooms(ref _turned);
 
             Assert.Equal(_count, _contents.Count);
             Assert.All(_contents, c => Assert.NotNull(c.rnd));
             Assert.All(_contents, c => Assert.Equal(ERoomEvent.GenerationDone, c.events.First()));
             Assert.Equal((float)_count, _slider.value);
             Assert.Equal((float)_count, _slider.maxValue);
-            Assert.Null(_generator.GetComponentInChildren<Canvas>(true));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<LevelRoomGenerator>().GetComponentInChildren<Canvas>(true));
             Assert.Single(_global.events, e => e == ERoomEvent.GenerationDone);
         }
         Assert.True(_turned);
+    }
+
+    [Theory]
+    [InlineData(7, 4)]
+    [InlineData(4, 7)]
+    public void NonSquareGridBuildsLinksAndMapsEveryRoom(int _width, int _height)
+    {
+        // A few floors, since rooms on the far edges come only with some layouts.
+        for (int _floor = 0; _floor < 4; _floor++)
+        {
+            Player _player = Build("WIDE1234", _floor, _generator => _generator.GetComponent<LevelDataGenerator>().gridSize = new IntVector2(_width, _height));
+            Assert.True(_player != null, string.Join("\n", EngineHost.Exceptions));
+            RoomData[,] _data = UnityEngine.Object.FindObjectOfType<LevelRoomGenerator>().roomData;
+            Assert.Equal((_height, _width), (_data.GetLength(0), _data.GetLength(1)));
+            bool _turned = false;
+            CheckRooms(ref _turned);
+            RoomData _start = _data.Cast<RoomData>().Single(r => r.roomType == RoomType.Start);
+            var _cells = Field<DrawGenerationDebugData[,]>(UnityEngine.Object.FindObjectOfType<LevelMiniMap>(), "data");
+            Assert.Equal(Color.white, _cells[_start.location.y, _start.location.x].image.color);
+        }
+    }
+
+    [Fact]
+    public void AStraySceneLoadedDuringTheBuildNeitherStallsItNorLeavesAHandler()
+    {
+        var _event = typeof(SceneManager).GetField("sceneLoaded", BindingFlags.NonPublic | BindingFlags.Static);
+        int Handlers() => ((Delegate)_event.GetValue(null))?.GetInvocationList().Length ?? 0;
+        int _before = Handlers();
+        Slider _slider = null;
+        Player _player = Build("STRAY123", 0, _generator =>
+        {
+            _slider = _generator.GetComponentInChildren<Slider>(true);
+            SceneManager.LoadSceneAsync("Stray", LoadSceneMode.Additive);
+        });
+        Assert.True(_player != null, string.Join("\n", EngineHost.Exceptions));
+        bool _turned = false;
+        Assert.Equal((float)CheckRooms(ref _turned), _slider.value);
+        // The finished floor no longer listens to scene loads.
+        Assert.Equal(_before, Handlers());
     }
 
     [Fact]
@@ -185,7 +234,7 @@ public class FloorBuildingTests : GameTest
         var _generator = UnityEngine.Object.FindObjectOfType<LevelRoomGenerator>();
         RoomData _boss = _generator.roomData.Cast<RoomData>().Single(r => r.roomType == RoomType.Boss);
         Assert.Contains("Could not find map with specification Type: Boss, DoorCount: " + _boss.GetActiveDoorCount(), EngineHost.Logs);
-        Assert.Null(_generator.allRooms[_boss.location.y, _boss.location.x]);
+        Assert.Null(_generator.allRooms[_boss.location.x, _boss.location.y]);
         Assert.Contains(_generator.allRooms.Cast<Room>(), r => r != null && r.roomType == RoomType.Start);
     }
 
@@ -212,7 +261,7 @@ public class FloorBuildingTests : GameTest
         Assert.Equal(0f, Cell(_boss.location).a);
 
         // The player walks into the neighbour: its room sends Entered to the minimap.
-        Room _room = UnityEngine.Object.FindObjectOfType<LevelRoomGenerator>().allRooms[_next.y, _next.x];
+        Room _room = UnityEngine.Object.FindObjectOfType<LevelRoomGenerator>().allRooms[_next.x, _next.y];
         _player.transform.position = _room.transform.position;
         Assert.True(EngineHost.StepUntil(() => Cell(_next) == Color.white, 120));
         EngineHost.StepSeconds(0.3f);

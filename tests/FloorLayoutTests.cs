@@ -79,18 +79,21 @@ public class FloorLayoutTests : GameTest
     public void EverySpecialRoomTypeGetsItsCountRoll()
     {
         // Shop and gauntlet 0-1 each, on fresh seeds: a shop that rolls 0 must not spare the
-        // gauntlet its roll, so some floor has both at 0 (each is a count left after placing).
+        // gauntlet its roll, so some floor has both at 0 (each is a count left after placing). A
+        // type fixed at 0 never appears.
         bool _bothRolledNone = false;
         for (int i = 0; i < 60 && !_bothRolledNone; i++)
         {
             var _shop = new LevelDataGenerator.SpecialRoomLimit { minSegments = 0, maxSegments = 1, type = RoomType.Shop };
             var _gauntlet = new LevelDataGenerator.SpecialRoomLimit { minSegments = 0, maxSegments = 1, type = RoomType.Gauntlet };
             LevelDataGenerator _generator = DungeonScenes.BuildDungeon();
-            DungeonScenes.Set(_generator, "specialRooms", new List<LevelDataGenerator.SpecialRoomLimit> { _shop, _gauntlet });
+            var _none = new LevelDataGenerator.SpecialRoomLimit { minSegments = 0, maxSegments = 0, type = RoomType.Reward };
+            DungeonScenes.Set(_generator, "specialRooms", new List<LevelDataGenerator.SpecialRoomLimit> { _none, _shop, _gauntlet });
             DungeonScenes.Set(_generator, "roomDataRecievers", new GameObject[0]);
             DungeonScenes.Set(_generator, "randomSeed", "SEED" + i);
             _generator.useSeed = true;
             EngineHost.Step();
+            Assert.DoesNotContain(_generator.rooms.Cast<RoomData>(), r => r.roomType == RoomType.Reward);
             _bothRolledNone = _shop.maxSegments == 0 && _gauntlet.maxSegments == 0
                 && !_generator.rooms.Cast<RoomData>().Any(r => r.roomType == RoomType.Shop || r.roomType == RoomType.Gauntlet);
             Object.Destroy(_generator.gameObject);

@@ -160,6 +160,8 @@ public class RoomFlowTests : GameTest
         Assert.True(At(_linked.center.position));
         Assert.Contains("RoomExit", events);
 
+        // A second collider on the player touches it in the same frame: still one teleport.
+        pl.gameObject.AddComponent<SphereCollider>();
         MoveTo(_portal.transform.position);
         Assert.True(NextPlayer());
         Assert.Equal(1, Module<Module_Dungeon>().Floor);
@@ -253,6 +255,22 @@ public class RoomFlowTests : GameTest
         Assert.True(_scythe.enabled);
         Wait(0.6f);
         Assert.False(_scythe.enabled);
+
+        // Turned on again, even while still winding down, it swings its full range.
+        _traps.ToggleTraps(true);
+        _traps.ToggleTraps(false);
+        Wait(1f);
+        _traps.ToggleTraps(true);
+        Wait(2.5f);
+        float _low = 180, _high = -180;
+        for (int i = 0; i < 200; i++)
+        {
+            EngineHost.Step();
+            float _angle = (_scythe.transform.rotation.eulerAngles.z + 180) % 360 - 180;
+            (_low, _high) = (Mathf.Min(_low, _angle), Mathf.Max(_high, _angle));
+        }
+        Assert.True(_scythe.enabled && _scythe.GetComponent<Collider>().isTrigger);
+        Assert.True(_high - _low > 110, _low + " " + _high);
     }
 
     [Fact]
