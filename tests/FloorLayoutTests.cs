@@ -86,8 +86,8 @@ public class FloorLayoutTests : GameTest
         {
             var _shop = new LevelDataGenerator.SpecialRoomLimit { minSegments = 0, maxSegments = 1, type = RoomType.Shop };
             var _gauntlet = new LevelDataGenerator.SpecialRoomLimit { minSegments = 0, maxSegments = 1, type = RoomType.Gauntlet };
-            LevelDataGenerator _generator = DungeonScenes.BuildDungeon();
             var _none = new LevelDataGenerator.SpecialRoomLimit { minSegments = 0, maxSegments = 0, type = RoomType.Reward };
+            LevelDataGenerator _generator = DungeonScenes.BuildDungeon();
             DungeonScenes.Set(_generator, "specialRooms", new List<LevelDataGenerator.SpecialRoomLimit> { _none, _shop, _gauntlet });
             DungeonScenes.Set(_generator, "roomDataRecievers", new GameObject[0]);
             DungeonScenes.Set(_generator, "randomSeed", "SEED" + i);
