@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J1 boot and modules, J2 start menu, J3 dungeon run control, J16 settings.
+/// Boot and modules, the start menu, dungeon run control and settings.
 /// </summary>
 public class BootAndSettingsTests : GameTest
 {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J10: hits from damage volumes reach every health listener of the target and the player.
+/// Hits from damage volumes reach every health listener of the target and the player.
 /// </summary>
 public class DamageTests : GameTest
 {

@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// J17: the player's death and the return to the hub; J18: the ads on death and the no-ads purchase.
+/// The player's death and the return to the hub; the ads on death and the no-ads purchase.
 /// </summary>
 public class DeathAndAdsTests : GameTest
 {

@@ -4,7 +4,7 @@ using UnityEngine.AI;
 using Xunit;
 
 /// <summary>
-/// J11: enemies activated by an EnemySpawner hunt and hurt the player, and their deaths count.
+/// Enemies activated by an EnemySpawner hunt and hurt the player, and their deaths count.
 /// </summary>
 public class EnemyTests : GameTest
 {

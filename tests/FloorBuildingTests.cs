@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J4 (debug view, receivers), J5: LevelRoomGenerator builds the floor's room scenes, J6: the minimap.
+/// The layout's debug view and receivers; LevelRoomGenerator builds the floor's room scenes; the minimap.
 /// </summary>
 public class FloorBuildingTests : GameTest
 {

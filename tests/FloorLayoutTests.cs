@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J4: the floor layout LevelDataGenerator builds from the run's seed and floor.
+/// The floor layout LevelDataGenerator builds from the run's seed and floor.
 /// </summary>
 public class FloorLayoutTests : GameTest
 {

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J21: interaction, destruction screen, screen fade, HUD hiding, demo notice. J22: debug keys.
+/// Interaction, destruction screen, screen fade, HUD hiding, demo notice; debug keys.
 /// </summary>
 public class InteractionTests : GameTest
 {
@@ -82,7 +82,7 @@ public class InteractionTests : GameTest
     }
 
     [Fact]
-    public void J21_InteractionAndScreens()
+    public void InteractionOutlinesAndScreensFadeHideAndNotify()
     {
         Player _player = Floor("INTERACT", 1);
         var _counts = new int[3];
@@ -166,7 +166,7 @@ public class InteractionTests : GameTest
     }
 
     [Fact]
-    public void J22_DebugKeys()
+    public void DebugKeysKillWarpGiveHurtTimeAndReload()
     {
         RoomEvents.entered = 0;
         DungeonScenes.RoomContent = _room =>

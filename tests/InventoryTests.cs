@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J12 pickups and inventory, J13 shop and weapons.
+/// Pickups and inventory, shop and weapons.
 /// </summary>
 public class InventoryTests : GameTest
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J8 player control, J9 attack, J19 sound and camera: the shipped player prefab in a code-built
+/// Player control, attack, sound and camera: the shipped player prefab in a code-built
 /// scene, driven by Rewired input over stepped frames.
 /// </summary>
 public class PlayerTests : GameTest

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J14: progression kept across boots and the upgrade book; J15: the skin customizer.
+// Progression kept across boots and the upgrade book; the skin customizer.
 public class ProgressionTests : GameTest
 {
     static Player Spawn()

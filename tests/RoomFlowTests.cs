@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// J7 room flow, J20 traps and gauntlet: the shipped player prefab walks into rooms built in code.
+// Room flow, traps and gauntlet: the shipped player prefab walks into rooms built in code.
 public class RoomFlowTests : GameTest
 {
     readonly List<string> events = new List<string>();
