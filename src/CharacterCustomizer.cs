@@ -72,9 +72,9 @@ public class CharacterCustomizer : AppBase, IInteractable
         // so the equipped skin is matched by scanning. If nothing matches, both positions stay 0.
         for (int i = 0; i < totalSkinCount; i++)
         {
-            int current = moduleSkins.GetDataByArrayIndex(i).GetIndex();
+            int skinIndex = moduleSkins.GetDataByArrayIndex(i).GetIndex();
 
-            if (current == moduleProgression.GetCurrentSkinIndex())
+            if (skinIndex == moduleProgression.GetCurrentSkinIndex())
             {
                 displayedSkinIndex = i;
                 currentSkinIndex = i;

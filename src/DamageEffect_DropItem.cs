@@ -58,7 +58,7 @@ public class DamageEffect_DropItem : MonoBehaviour, IDamageable
            }
 
            // A random fraction from 0 to 0.99. The entry in whose cumulative share it falls is picked.
-           float index = UnityEngine.Random.Range(0, 100) * 0.01f;
+           float roll = UnityEngine.Random.Range(0, 100) * 0.01f;
            int pickedIndex = weights.Length - 1;
            float cumulativeShare = 0f;
 
@@ -66,7 +66,7 @@ public class DamageEffect_DropItem : MonoBehaviour, IDamageable
            {
                cumulativeShare += weights[i];
 
-               if(index < cumulativeShare)
+               if(roll < cumulativeShare)
                {
                    pickedIndex = i;
                    break;

@@ -68,10 +68,10 @@ public class DamageFeedback_FadeOnDeath : AppBase, IDamageable
         Dictionary<string, List<CombineInstance>> combine = new Dictionary<string, List<CombineInstance>>();
         Dictionary<string, Material> materials = new Dictionary<string, Material>();
 
-        MeshRenderer[] filters = GetComponentsInChildren<MeshRenderer>();
+        MeshRenderer[] meshRenderers = GetComponentsInChildren<MeshRenderer>();
         // Groups by material name, so different materials that share a name end up in one mesh.
-        foreach (MeshRenderer filter in filters) {
-            foreach(Material material in filter.sharedMaterials)
+        foreach (MeshRenderer meshRenderer in meshRenderers) {
+            foreach(Material material in meshRenderer.sharedMaterials)
             {
                 if (material != null && !combine.ContainsKey(material.name))
                 {
@@ -118,9 +118,9 @@ public class DamageFeedback_FadeOnDeath : AppBase, IDamageable
 
         // This list was taken before the combined objects were added, so only the original pieces
         // are hidden.
-        for(int i = 0; i < filters.Length; i++)
+        for(int i = 0; i < meshRenderers.Length; i++)
         {
-            filters[i].gameObject.SetActive(false);
+            meshRenderers[i].gameObject.SetActive(false);
         }
         
     }

@@ -68,12 +68,12 @@ public class EnemySpawner : AppBase, IReactToRoom
                 {
                     // Enemies start inactive and only appear after the delayed spawn effect in
                     // SpawnEnemyCoroutine.
-                    var instantiate = Instantiate(enemyTemplate, transform.position, default(Quaternion));
-                    instantiate.gameObject.SetActive(false);
+                    var enemy = Instantiate(enemyTemplate, transform.position, default(Quaternion));
+                    enemy.gameObject.SetActive(false);
 
-                    instantiate.OnDestroyed += () => OnEnemyDeath();
+                    enemy.OnDestroyed += () => OnEnemyDeath();
 
-                    StartCoroutine(SpawnEnemyCoroutine(instantiate.gameObject));
+                    StartCoroutine(SpawnEnemyCoroutine(enemy.gameObject));
 
                 }
 
@@ -103,34 +103,34 @@ public class EnemySpawner : AppBase, IReactToRoom
     /// </summary>
     public void SpawnEnemyFromSetup(System.Action _deathCallBack, Transform customParent = null)
     {
-        EnemyBase instantiate;
+        EnemyBase enemy;
         if (customParent == null)
         {
-            instantiate = Instantiate(enemyTemplate, transform.position, default(Quaternion));
+            enemy = Instantiate(enemyTemplate, transform.position, default(Quaternion));
         }
         else
         {
-            instantiate = Instantiate(enemyTemplate, customParent);
+            enemy = Instantiate(enemyTemplate, customParent);
         }
 
-        instantiate.gameObject.SetActive(false);
+        enemy.gameObject.SetActive(false);
 
-        instantiate.OnDestroyed += () => _deathCallBack.Invoke();
-        StartCoroutine(SpawnEnemyCoroutine(instantiate.gameObject));
+        enemy.OnDestroyed += () => _deathCallBack.Invoke();
+        StartCoroutine(SpawnEnemyCoroutine(enemy.gameObject));
     } 
     
     public void SpawnEnemy(EnemyBase _template,System.Action _deathCallBack)
     {
-        var instantiate = Instantiate(_template, transform.position, default(Quaternion));
+        var enemy = Instantiate(_template, transform.position, default(Quaternion));
 
-        instantiate.gameObject.SetActive(false);
+        enemy.gameObject.SetActive(false);
 
-        instantiate.OnDestroyed += () => _deathCallBack.Invoke();
+        enemy.OnDestroyed += () => _deathCallBack.Invoke();
 
         // The spawn effect scale is read from enemyTemplate, so this must be set before the
         // coroutine runs.
         enemyTemplate = _template;
-        StartCoroutine(SpawnEnemyCoroutine(instantiate.gameObject));
+        StartCoroutine(SpawnEnemyCoroutine(enemy.gameObject));
     } 
 
 

@@ -87,8 +87,8 @@ public class Inventory : AppBase
 
         for(int i = 0; i < upgradeInfoList.Count; i++)
         {
-            Upgrade_Data playerData = dataUpgradeModule.GetDataByDictionaryIndex (upgradeInfoList[i].index);
-            if(playerData == null)
+            Upgrade_Data upgradeData = dataUpgradeModule.GetDataByDictionaryIndex (upgradeInfoList[i].index);
+            if(upgradeData == null)
             {
                 playerProgression.RemoveUpgradeData (i);
                 Debug.LogFormat ("Removed upgrade info with index: {0}. Because it could not be found.", i);
@@ -98,12 +98,12 @@ public class Inventory : AppBase
             }
 
             // First-floor-only upgrades are skipped on every other floor.
-            if(moduleDungeon.Floor != 0 && playerData.applyOnFirstFloorOnly)
+            if(moduleDungeon.Floor != 0 && upgradeData.applyOnFirstFloorOnly)
             {
                 continue;
             }
 
-            List<EntityEffect> entityEffect = playerData.GetEffects (upgradeInfoList[i].level);
+            List<EntityEffect> entityEffect = upgradeData.GetEffects (upgradeInfoList[i].level);
             for(int j = 0; j < entityEffect.Count; j++)
             {
                 entityEffect[j].ApplyEffect (gameObject);

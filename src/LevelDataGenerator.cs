@@ -89,27 +89,27 @@ public class LevelDataGenerator : AppBase
     /// </summary>
     IntVector2 GetRandomCornerPosition()
     {
-        IntVector2 temp = new IntVector2(-1, -1);
+        IntVector2 corner = new IntVector2(-1, -1);
 
         if (rnd.Next(0, 2) == 0)
         {
-            temp.y = rnd.Next(0, 2) == 0 ? 0 : gridSize.y - 1;
+            corner.y = rnd.Next(0, 2) == 0 ? 0 : gridSize.y - 1;
         }
         else
         {
-            temp.x = rnd.Next(0, 2) == 0 ? 0 : gridSize.x - 1;
+            corner.x = rnd.Next(0, 2) == 0 ? 0 : gridSize.x - 1;
         }
 
-        if (temp.y == -1)
+        if (corner.y == -1)
         {
-            temp.y = rnd.Next(0, gridSize.y - 1);
+            corner.y = rnd.Next(0, gridSize.y - 1);
         }
         else
         {
-            temp.x = rnd.Next(0, gridSize.x - 1);
+            corner.x = rnd.Next(0, gridSize.x - 1);
         }
 
-        return temp;
+        return corner;
     }
 
     /// <summary>
@@ -137,24 +137,24 @@ public class LevelDataGenerator : AppBase
     /// </summary>
     void DrawPath(IntVector2 _start, IntVector2 _end, bool _crucialPath = false)
     {
-        IntVector2 temp = _start;
+        IntVector2 current = _start;
         int tries = 0;
 
-        while (IntVector2.Distance(temp, _end) > 0)
+        while (IntVector2.Distance(current, _end) > 0)
         {
             if (tries > 30)
             {
                 break;
             }
 
-            IntVector2 direction = IntVector2.Direction(temp, _end);
+            IntVector2 direction = IntVector2.Direction(current, _end);
             direction.RemoveDiagonal(rnd.Next(0, 2) == 0);
 
-            IntVector2 nextPos = temp + direction;
+            IntVector2 nextPos = current + direction;
 
             // Unless the target is adjacent, a step onto the boss cell is rejected, so the boss
             // room can only be entered as the last step.
-            if (IntVector2.Distance(temp, _end) > 1)
+            if (IntVector2.Distance(current, _end) > 1)
             {
                 if (nextPos == endPosition)
                 {
@@ -170,9 +170,9 @@ public class LevelDataGenerator : AppBase
                 {
                     if (_crucialPath)
                     {
-                        LinkRooms(GetRoom(temp), GetRoom(nextPos));
+                        LinkRooms(GetRoom(current), GetRoom(nextPos));
                     }
-                    temp = nextPos;
+                    current = nextPos;
 
                     tries++;
                 }
@@ -182,9 +182,9 @@ public class LevelDataGenerator : AppBase
                     if (_crucialPath)
                     {
                         rooms[nextPos.y, nextPos.x].crucialPath = true;
-                        LinkRooms(GetRoom(temp), GetRoom(nextPos));
+                        LinkRooms(GetRoom(current), GetRoom(nextPos));
                     }
-                    temp = nextPos;
+                    current = nextPos;
                 }
             }
             else
@@ -226,15 +226,15 @@ public class LevelDataGenerator : AppBase
 
                 int _adCount = 0;
 
-                for (int x = -1; x != 2; x++) // 3
+                for (int y = -1; y != 2; y++) // 3
                 {
-                    for (int y = -1; y != 2; y++)
+                    for (int x = -1; x != 2; x++)
                     {
                         RoomType _targetType = RoomType.Empty;
 
-                        if (IsValidLocation(new IntVector2(j + y, i + x)) && (x != 0 || y != 0))
+                        if (IsValidLocation(new IntVector2(j + x, i + y)) && (x != 0 || y != 0))
                         {
-                            _targetType = rooms[i + x, j + y].roomType;
+                            _targetType = rooms[i + y, j + x].roomType;
                         }
                         else
                         {
@@ -390,9 +390,9 @@ public class LevelDataGenerator : AppBase
 
                 List<RoomData> validNeighbours = new List<RoomData>();
 
-                for (int x = -1; x != 2; x++) // 3
+                for (int y = -1; y != 2; y++) // 3
                 {
-                    for (int y = -1; y != 2; y++)
+                    for (int x = -1; x != 2; x++)
                     {
                         // Skips every offset where x + y is zero, which includes the centre.
                         if (x + y == 0)
@@ -400,7 +400,7 @@ public class LevelDataGenerator : AppBase
                             continue;
                         }
 
-                        if (!IsValidLocation(new IntVector2(j + y, i + x)))
+                        if (!IsValidLocation(new IntVector2(j + x, i + y)))
                         {
                             continue;
                         }
@@ -411,7 +411,7 @@ public class LevelDataGenerator : AppBase
                             continue;
                         }
 
-                        switch (rooms[i + x, j + y].roomType)
+                        switch (rooms[i + y, j + x].roomType)
                         {
                             case RoomType.Battle:
                             case RoomType.Start:
@@ -421,7 +421,7 @@ public class LevelDataGenerator : AppBase
                                 continue;
                         }
 
-                        validNeighbours.Add(rooms[i + x, j + y]);
+                        validNeighbours.Add(rooms[i + y, j + x]);
                     }
                 }
 

@@ -87,9 +87,9 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
         getSlider.maxValue = 100;
         // Counts every room scene loaded until all rooms are in; other scenes do not count. This
         // drives both the slider and the wait below.
-        void countLoadedRoom(Scene s, LoadSceneMode s2)
+        void countLoadedRoom(Scene _scene, LoadSceneMode _mode)
         {
-            if (!s.GetRootGameObjects().Any(o => o.CompareTag("Room")))
+            if (!_scene.GetRootGameObjects().Any(o => o.CompareTag("Room")))
             {
                 return;
             }

@@ -49,15 +49,15 @@ public class ModuleManager : MonoBehaviour
         UnityEngine.SceneManagement.SceneManager.activeSceneChanged += OnSceneChanged;
     }
 
-    private static void OnSceneChanged(UnityEngine.SceneManagement.Scene _one, UnityEngine.SceneManagement.Scene _two)
+    private static void OnSceneChanged(UnityEngine.SceneManagement.Scene _previousScene, UnityEngine.SceneManagement.Scene _newScene)
     {
         instance.StopAllCoroutines();
 
         for (int i = 0; i < instance.modules.Count; i++)
 		{
-            instance.modules[i].SceneChanged(lastScene, _two.name);
+            instance.modules[i].SceneChanged(lastScene, _newScene.name);
         }
 
-        lastScene = _two.name;
+        lastScene = _newScene.name;
     }
 }

@@ -352,10 +352,10 @@ public class Player : AppBase, IDamageable, IDamageCallback
 
             // ContinuusAttacks lets a held button repeat attacks. Only a fresh press can interact,
             // so holding the button never retriggers an interactable.
-            bool canPress = playerInput.GetButtonDown("Attack");
+            bool attackPressed = playerInput.GetButtonDown("Attack");
             if (!isAttacking && isAlive)
             {
-                if (canPress || (weaponData.ContinuusAttacks && playerInput.GetButton("Attack")))
+                if (attackPressed || (weaponData.ContinuusAttacks && playerInput.GetButton("Attack")))
                 {
                     // Attacks are suppressed while any interactable is in range; only the oldest
                     // registered one receives OnInteract.
@@ -378,7 +378,7 @@ public class Player : AppBase, IDamageable, IDamageCallback
                             
                         }
                     }
-                    else if(canPress)
+                    else if(attackPressed)
                     {
                         interactables[0].OnInteract();
                     }

@@ -47,8 +47,8 @@ public class Room : AppBase
         
         // Child 1 holds the reacting content; child 0 is the navmesh geometry, which is only
         // active while the player is inside.
-        var allC = transform.GetChild(1).GetComponentsInChildren<IReactToRoom>();
-        foreach (var reactToRoom in allC)
+        var roomReactors = transform.GetChild(1).GetComponentsInChildren<IReactToRoom>();
+        foreach (var reactToRoom in roomReactors)
         {
             roomObjects.Add(reactToRoom);
             reactToRoom.OnRoomLoaded(this, _rnd);
@@ -137,39 +137,39 @@ public class Room : AppBase
         public Vector3[] GetDoorLocations()
         {
             
-            var doors = new List<Vector3>();
+            var doorLocations = new List<Vector3>();
 
             var doorArray = GetDoorArray();
             foreach (var door in doorArray)
             {
                 if (door != null)
                 {
-                    doors.Add(door.transform.position);
+                    doorLocations.Add(door.transform.position);
 
                 }
                 else
                 {
                     // Missing doors get an infinite position so they are never the closest and the
                     // indices still line up with GetDoor.
-                    doors.Add(Vector3.negativeInfinity);
+                    doorLocations.Add(Vector3.negativeInfinity);
                 }
                 
             }
             
-            return doors.ToArray();
+            return doorLocations.ToArray();
             
         }
 
         public Door GetClosestDoor(Vector3 _position)
         {
-            var array = GetDoorLocations();
+            var doorLocations = GetDoorLocations();
 
             var selectedIndex = -1;
             var selectedDistance = Mathf.Infinity;
 
-            for (var i = 0; i < array.Length; i++)
+            for (var i = 0; i < doorLocations.Length; i++)
             {
-                var distance = Vector3.Distance(_position, array[i]);
+                var distance = Vector3.Distance(_position, doorLocations[i]);
                 
                 if (distance < selectedDistance)
                 {

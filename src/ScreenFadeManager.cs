@@ -44,7 +44,7 @@ public class ScreenFadeManager : AppBase
     /// Snaps to opaque and fades out, cancelling any running fade first so two tweens never fight
     /// over alpha.
     /// </summary>
-    public void Fade(float _speed)
+    public void Fade(float _duration)
     {
         StopAllCoroutines();
         fadeTweener.Complete();
@@ -54,7 +54,7 @@ public class ScreenFadeManager : AppBase
 
         // Coroutines cannot start on an inactive object, so the overlay then simply stays opaque.
         if (gameObject.activeInHierarchy)
-            StartCoroutine(FadeOut(_speed));
+            StartCoroutine(FadeOut(_duration));
     }
 
     /// <summary>
@@ -79,19 +79,19 @@ public class ScreenFadeManager : AppBase
         image.color = color;
     }
 
-    IEnumerator FadeOut(float _speed)
+    IEnumerator FadeOut(float _duration)
     {
-        fadeTweener = image.DOFade(0, _speed);
+        fadeTweener = image.DOFade(0, _duration);
         // Image is disabled only after the tween ends, so it no longer blocks the view or input.
         yield return new WaitUntil(() => fadeTweener.IsPlaying() == false);
 
         image.enabled = false;
     }
 
-    IEnumerator FadeIn(float _speed)
+    IEnumerator FadeIn(float _duration)
     {
         image.enabled = true;
-        fadeTweener = image.DOFade(1, _speed);
+        fadeTweener = image.DOFade(1, _duration);
 
         yield return new WaitUntil(() => fadeTweener.IsPlaying() == false);
     }

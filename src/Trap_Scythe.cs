@@ -39,23 +39,23 @@ public class Trap_Scythe : TrapBase
     private void Update()
     {
         // Normalised swing phase 0 to 1, scaled down to zero while stopping.
-        var time = ((Mathf.Sin(Time.time * speed) * 0.5f + 0.5f)) * timeMultiplier;
+        var phase = ((Mathf.Sin(Time.time * speed) * 0.5f + 0.5f)) * timeMultiplier;
 
         var rotation = transform.rotation;
         var eulerAngles = rotation.eulerAngles;
         // center moves toward 0.5 while stopping, so the blade settles near the middle of the
         // curve.
-        eulerAngles.z = Mathf.Lerp(swingBounds.x, swingBounds.y, swingCurve.Evaluate(time + center));
+        eulerAngles.z = Mathf.Lerp(swingBounds.x, swingBounds.y, swingCurve.Evaluate(phase + center));
         rotation.eulerAngles = eulerAngles;
 
         transform.rotation = rotation;
 
-        shadow.transform.localPosition = new Vector3((time - 0.5f) * shadowOffsetMultiplier,
+        shadow.transform.localPosition = new Vector3((phase - 0.5f) * shadowOffsetMultiplier,
             shadowStartPosition.y, shadowStartPosition.z);
 
         // Alpha 0.25 at the middle of the swing and -0.25 at either end, so the shadow only shows
         // near the centre.
-        shadowColor.a = ((Mathf.Abs(time - 0.5f) * -1) + 0.25f);
+        shadowColor.a = ((Mathf.Abs(phase - 0.5f) * -1) + 0.25f);
         shadow.color = shadowColor;
     }
 

@@ -161,19 +161,19 @@ public class UpgradeBook_Menu : AppBase, IInteractable
         switch (_data.upgradeType)
         {
             case Upgrade_Data.UpgradeType.Value:
-                StringBuilder step = new StringBuilder();
-                step.Append($"Current: {_data.GetStackedValue(level)}{_data.upgradePrefix} \n");
+                StringBuilder statisticsText = new StringBuilder();
+                statisticsText.Append($"Current: {_data.GetStackedValue(level)}{_data.upgradePrefix} \n");
 
                 // The next-level line appears only while a level remains. For example, with max 3
                 // at level 2 it shows level 3, and at level 3 it is left out.
                 if (_data.GetMaxLevel() >= level + 1)
                 {
-                    step.Append($"Upgrade: {_data.GetStackedValue(level + 1)}{_data.upgradePrefix} \n");
+                    statisticsText.Append($"Upgrade: {_data.GetStackedValue(level + 1)}{_data.upgradePrefix} \n");
                 }
 
-                step.Append($"Level: {level}/{_data.GetMaxLevel()}");
+                statisticsText.Append($"Level: {level}/{_data.GetMaxLevel()}");
 
-                upgradeStatistics.SetText(step);
+                upgradeStatistics.SetText(statisticsText);
                 break;
             case Upgrade_Data.UpgradeType.Unlock:
                 upgradeStatistics.SetText(string.Empty);

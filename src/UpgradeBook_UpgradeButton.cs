@@ -81,9 +81,9 @@ public class UpgradeBook_UpgradeButton : AppBase
         SetSkillLevelText(upgradeInfo != null ? upgradeInfo.level : 0, upgradeData.upgrades.Length);
     }
 
-    private void SetSkillLevelText(int _minLevel, int _maxLevel)
+    private void SetSkillLevelText(int _level, int _maxLevel)
     {
-        textSkillLevel.SetText(string.Format("{0}/{1}", _minLevel, _maxLevel));
+        textSkillLevel.SetText(string.Format("{0}/{1}", _level, _maxLevel));
     }
 
     /// <summary>
