@@ -42,8 +42,7 @@ public class GameplayDebugTools : AppBase
 		// Randomize Powerup
 		if (Input.GetKeyDown(KeyCode.Alpha3))
 		{
-			var datPowerup = GetModule<Module_DataPowerups>();
-			player.Inventory.AddPowerup(datPowerup.GetRandomData(new System.Random()));
+			player.Inventory.AddPowerup(GetModule<Module_DataPowerups>().GetRandomData(new System.Random()));
 		}
 
 		// Add key

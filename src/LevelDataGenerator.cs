@@ -117,8 +117,7 @@ public class LevelDataGenerator : AppBase
     /// </summary>
     IntVector2 GetRandomPosition()
     {
-        IntVector2 temp = new IntVector2(rnd.Next(0, gridSize.x - 1), rnd.Next(0, gridSize.y - 1));
-        return temp;
+        return new IntVector2(rnd.Next(0, gridSize.x - 1), rnd.Next(0, gridSize.y - 1));
     }
 
     bool IsValidLocation(IntVector2 _location)

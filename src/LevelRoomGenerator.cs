@@ -285,13 +285,13 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
 
         if (validRooms.Count == 1)
         {
-            return (string)_targetScene[validRooms[0]];
+            return _targetScene[validRooms[0]];
         }
         else if (validRooms.Count > 0)
         {
             // The pick draws from the shared layout rnd, so the load order affects which scenes
             // are chosen.
-            return (string)_targetScene[validRooms[rnd.Next(0, validRooms.Count)]];
+            return _targetScene[validRooms[rnd.Next(0, validRooms.Count)]];
         }
 
         Debug.LogWarning("Found no proper room setup");

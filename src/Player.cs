@@ -179,9 +179,9 @@ public class Player : AppBase, IDamageable, IDamageCallback
         pauseInterfaces = GetComponentsInBehaviours<IPlayerPause>();
         playerInteractionInterfaces = GetComponentsInBehaviours<IPlayerInteraction>();
         playerWeaponSwapInterfaces = new List<IPlayerWeaponSwap>(GetComponentsInBehaviours<IPlayerWeaponSwap>());
-        // The progression module is cast to IPlayerWeaponSwap and added as an extra listener, so
-        // it hears the Awake equip and every later SwapWeapon.
-        playerWeaponSwapInterfaces.Add((IPlayerWeaponSwap)progressModule);
+        // The progression module is added as an extra listener, so it hears the Awake equip and
+        // every later SwapWeapon.
+        playerWeaponSwapInterfaces.Add(progressModule);
 
         characterController = gameObject.GetComponent<CharacterController>();
 
@@ -463,10 +463,8 @@ public class Player : AppBase, IDamageable, IDamageCallback
 
     public void LookAtAxis(Vector3 _axis)
     {
-        Vector3 lookDirection = Vector3.zero;
         _axis.y = 0;
-        lookDirection = _axis;
-        transform.LookAt(transform.position + lookDirection);
+        transform.LookAt(transform.position + _axis);
     }
 
     /// <summary>

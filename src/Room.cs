@@ -139,8 +139,7 @@ public class Room : AppBase
             
             var doorLocations = new List<Vector3>();
 
-            var doorArray = GetDoorArray();
-            foreach (var door in doorArray)
+            foreach (var door in GetDoorArray())
             {
                 if (door != null)
                 {
