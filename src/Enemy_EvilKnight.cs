@@ -29,7 +29,7 @@ public class Enemy_EvilKnight : EnemyBase, IDamageable
         damageVolumes = new DamageVolume[3];
 		player = GetModule<Module_PlayerContext>().GetPlayer();
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < damageVolumes.Length; i++)
         {
             DamageVolume getVolume = Instantiate(Assets.prefabDamageVolume_GroundHit);
             getVolume.gameObject.SetActive(false);
@@ -103,7 +103,7 @@ public class Enemy_EvilKnight : EnemyBase, IDamageable
 
 		yield return new WaitForSeconds(attackTime * 0.2f);
 
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < damageVolumes.Length; i++)
 		{
 			yield return new WaitForSeconds(attackTime * 0.1f);
 			damageVolumes[i].transform.position = this.transform.position + this.transform.forward * (i + 1);
@@ -113,7 +113,7 @@ public class Enemy_EvilKnight : EnemyBase, IDamageable
 
 		yield return new WaitForSeconds(attackTime * 0.5f);
 
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < damageVolumes.Length; i++)
 		{
 			damageVolumes[i].gameObject.SetActive(false);
 		}

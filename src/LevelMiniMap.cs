@@ -134,7 +134,7 @@ public class LevelMiniMap : AppBase, IReactToRoom, IRecieveLevelData
     public void RevealNeighboringRooms(IntVector2 _location)
     {
         bool[] _doors = roomData[_location.y, _location.x].doors;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < _doors.Length; i++)
         {
             data[_location.y, _location.x].doorImages[i].gameObject.SetActive(roomData[_location.y, _location.x].doors[i]);
         }
@@ -143,19 +143,19 @@ public class LevelMiniMap : AppBase, IReactToRoom, IRecieveLevelData
         {
             if (_doors[i])
             {
-                if (i == 0)
+                if (i == (int)EDirection.Left)
                 {
                     DisplayRoom(_location + new IntVector2(-1, 0), false);
                 }
-                if (i == 1)
+                if (i == (int)EDirection.Top)
                 {
                     DisplayRoom(_location + new IntVector2(0, -1), false);
                 }
-                if (i == 2)
+                if (i == (int)EDirection.Right)
                 {
                     DisplayRoom(_location + new IntVector2(1, 0), false);
                 }
-                if (i == 3)
+                if (i == (int)EDirection.Down)
                 {
                     DisplayRoom(_location + new IntVector2(0, 1), false);
                 }

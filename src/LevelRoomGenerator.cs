@@ -154,16 +154,16 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
                     {
                         switch (k)
                         {
-                            case 0:
+                            case (int)EDirection.Left:
                                 LinkDoors(k, new IntVector2(i - 1, j), _tempDoors[k]);
                                 break;
-                            case 1:
+                            case (int)EDirection.Top:
                                 LinkDoors(k, new IntVector2(i, j - 1), _tempDoors[k]);
                                 break;
-                            case 2:
+                            case (int)EDirection.Right:
                                 LinkDoors(k, new IntVector2(i + 1, j), _tempDoors[k]);
                                 break;
-                            case 3:
+                            case (int)EDirection.Down:
                                 LinkDoors(k, new IntVector2(i, j + 1), _tempDoors[k]);
                                 break;
                         }

@@ -37,7 +37,7 @@ public class Trap_Spikes : TrapBase
             enabled = false;
             damageVolume.gameObject.SetActive(false);
             // Lowers the spikes to the -60 lowered height.
-            spikes.transform.DOLocalMoveY(-60, 2);
+            spikes.transform.DOLocalMoveY(minMaxHeight.y, 2);
             return;
         }
 
