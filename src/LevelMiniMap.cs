@@ -136,7 +136,7 @@ public class LevelMiniMap : AppBase, IReactToRoom, IRecieveLevelData
         bool[] _doors = roomData[_location.y, _location.x].doors;
         for (int i = 0; i < _doors.Length; i++)
         {
-            data[_location.y, _location.x].doorImages[i].gameObject.SetActive(roomData[_location.y, _location.x].doors[i]);
+            data[_location.y, _location.x].doorImages[i].gameObject.SetActive(_doors[i]);
         }
 
         for (int i = 0; i < _doors.Length; i++)
